@@ -1,0 +1,7 @@
+using System;
+using System.Collections.Generic;
+
+internal class CodePageMap
+{
+    internal static Dictionary<String, int> codetopagemap;
+}

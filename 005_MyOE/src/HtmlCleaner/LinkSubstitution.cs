@@ -1,0 +1,8 @@
+namespace HtmlCleaner
+{
+	public struct LinkSubstitution
+	{
+        public string OldValue;
+        public string NewValue;
+    }
+}

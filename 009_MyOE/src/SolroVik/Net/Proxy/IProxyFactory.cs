@@ -1,0 +1,12 @@
+using SolroVik.Data.Servers;
+
+namespace SolroVik.Net.Proxy
+{
+    public interface IProxyFactory
+    {
+        /// <summary>
+        /// Returns a connection to svr opened by way of the proxy server.
+        /// </summary>
+        IProxyConnection CreateProxyConnection(IServerParameter proxy, IServerParameter svr);
+    }
+}

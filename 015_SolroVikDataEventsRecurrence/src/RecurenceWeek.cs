@@ -1,0 +1,62 @@
+using System;
+using System.Collections;
+using System.IO;
+
+namespace SolroVik.Data.Events.Recurrence {
+	/// <summary>
+	/// Weekly binary rule; the day mask selects the weekdays on which it repeats.
+	/// </summary>
+	public class RecurenceWeek : Recurrence {
+		public DayOfWeekMask ReccuringDays;
+
+		protected override void ReadData(System.IO.BinaryReader reader) {
+			reader.ReadInt32();
+			Interval = reader.ReadInt32();
+			reader.ReadInt32();
+			ReccuringDays = (DayOfWeekMask)reader.ReadInt32();
+			Flags = reader.ReadInt32();
+			Occurrences = reader.ReadInt32();
+			base.ReadData(reader);
+		}
+		/// <summary>
+		/// Walks each day from start to end inclusive. Only a mask holding exactly one day matches;
+		/// a combined mask such as Monday|Friday adds nothing.
+		/// </summary>
+		internal override System.Collections.ArrayList GetOccurrencesInternal(DateTime start, DateTime end) {
+			ArrayList result = new ArrayList();
+			// One date per step, at the time of day of start.
+			for (; start <= end; start = start.AddDays(1)) {
+				if (ReccuringDays == DayOfWeekMask.Monday && start.DayOfWeek == DayOfWeek.Monday) {
+					result.Add(start);
+				} else if (ReccuringDays == DayOfWeekMask.Tuesday && start.DayOfWeek == DayOfWeek.Tuesday) {
+					result.Add(start);
+				} else if (ReccuringDays == DayOfWeekMask.Wednesday && start.DayOfWeek == DayOfWeek.Wednesday) {
+					result.Add(start);
+				} else if (ReccuringDays == DayOfWeekMask.Thursday && start.DayOfWeek == DayOfWeek.Thursday) {
+					result.Add(start);
+				} else if (ReccuringDays == DayOfWeekMask.Friday && start.DayOfWeek == DayOfWeek.Friday) {
+					result.Add(start);
+				} else if (ReccuringDays == DayOfWeekMask.Saturday && start.DayOfWeek == DayOfWeek.Saturday) {
+					result.Add(start);
+				} else if (ReccuringDays == DayOfWeekMask.Sunday && start.DayOfWeek == DayOfWeek.Sunday) {
+					result.Add(start);
+				}
+			}
+			return result;
+		}
+
+		protected override int GetNeededBufferSize() {
+			return 15 * 4 + 2 + base.GetNeededBufferSize();
+		}
+
+		protected override void WriteData(System.IO.BinaryWriter writer) {
+			// Leading field written as minutes: an interval of 1 gives ((1*7)-1)*24*60 = 8640.
+			writer.Write((uint)(((this.Interval * 7) - 1) * 24 * 60));
+			writer.Write((uint)this.Interval);
+			writer.Write((uint)0);
+			writer.Write((uint)this.ReccuringDays);
+			writer.Write((uint)this.Flags);
+			writer.Write((uint)this.Occurrences);
+		}
+	}
+}

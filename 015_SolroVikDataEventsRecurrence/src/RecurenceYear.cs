@@ -1,0 +1,8 @@
+namespace SolroVik.Data.Events.Recurrence {
+	/// <summary>
+	/// Yearly binary rule with no type-specific fields.
+	/// </summary>
+	public class RecurenceYear : Recurrence {
+
+	}
+}
