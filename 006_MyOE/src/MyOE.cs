@@ -14,7 +14,6 @@ using System.Data;
 using MyOE;
 using MyOE.Utils.BugTracker;
 using MyOE.Plugins;
-using MyOE.Data.Categories.Dialog;
 using MyOE.Data;
 using MyOE.Data.Folders;
 using MyOE.Data.Messages;
@@ -23,16 +22,12 @@ using MyOE.Utils;
 using MyOE.Data.Events;
 using MyOE.Data.Contacts.Dialog;
 using MyOE.Data.Archiving;
-using MyOE.Data.AtomSyndication.RemoteFormat;
-using MyOE.Utils.Additional.DataManager;
 using MyOE.Data.Servers;
 using MyOE.Adapter;
 using MyOE.UI.Progress;
 using MyOE.UI.Controls;
 using MyOE.Data.Messages.Categories.Dialog;
 using MyOE.Data.Contacts;
-using MyOE.Data.ChatHistory;
-using MyOE.Data.AtomSyndication;
 
 
 class MyOEHost : MyOE.Plugins.IMyOEHost

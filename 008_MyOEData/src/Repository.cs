@@ -13,17 +13,12 @@ using MyOE.Data.Folders;
 using MyOE.Data.Messages;
 
 #if INCLUDE_FEEDS
-using MyOE.Data.News;
 #endif
 
 using System.ComponentModel;
 using System.Runtime.CompilerServices;
-using MyOE.Data.Notes;
-using MyOE.Data.Tasks;
 using MyOE.Utils;
-using MyOE.Indexers;
 using MyOE.Data.Contacts;
-using MyOE.Data.Calendars;
 
 namespace MyOE.Data
 {

@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 
-using RSSReader.Core.Interfaces;
 using RSSReader.Core.Comparers;
 
 namespace RSSReader.Core

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 
 using MyOE.Data.Messages;
 using MyOE.Data;
-using MyOE.Data.Net;
 using MyOE.Utils;
 using MyOE.UI.Progress;
 using MyOE.Utils.Message;
@@ -11,7 +10,6 @@ using MyOE;
 using System.Windows.Forms;
 using System.Collections;
 using MyOE.UI.Controls;
-using MyOE.Utils.Manager;
 
 using MyOE.UI.Controls.HTML;
 using MyOE.Data.Messages.Dialog;

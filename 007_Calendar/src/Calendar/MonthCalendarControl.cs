@@ -6,9 +6,7 @@ using System.Windows.Forms.Design;
 using System.Drawing;
 using System.Windows.Forms;
 using System.Drawing.Drawing2D;
-using HtmlEditor;
 using PluginsInterfaces;
-using HtmlDocument = HtmlEditor.HtmlDocument;
 
 #endregion
 

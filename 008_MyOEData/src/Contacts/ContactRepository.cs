@@ -10,9 +10,6 @@ using MyOE.Utils;
 using MyOE.Data.Messages;
 using MyOE.Data.Events;
 
-using Lucene.Net.Documents;
-using Lucene.Net.Index;
-using Lucene.Net.Analysis;
 
 namespace MyOE.Data.Contacts
 {

@@ -13,7 +13,6 @@ using MyOE.Data.RSS;
 using MyOE.Data.Messages;
 using MyOE.Data.Archiving;
 using MyOE.Data.Messages.Categories;
-using MyOE.Data.Messages.Filters;
 
 using MyOE.Data.Importer;
 

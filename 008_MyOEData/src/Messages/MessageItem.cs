@@ -27,10 +27,6 @@ namespace MyOE.Data.Messages
 	using MyOE.Data.Quoter;
 	using MyOE.Data.Events;
 	using MyOE.Data.Folders;
-	using MyOE.Plugins.Core;
-	using MyOE.Utils.Post;
-	using MyOE.Plugins.PluginInstances.OEViewWindow;
-	using MyOE.MessageListItems;
 
 	using MailAddress = MyOE.Utils.MailAddress;
 

@@ -5,7 +5,6 @@ using MyOE.Data.Messages;
 using MyOE.Data.Messages.Categories;
 using MyOE.Utils;
 using MyOE.Utils.Message;
-using MyOE.Data.Attachments;
 using MyOE.UI.Controls;
 
 namespace MyOE.Data.Messages

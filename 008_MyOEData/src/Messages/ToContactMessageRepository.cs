@@ -6,12 +6,10 @@ using MyOE.Data.Contacts;
 using MyOE.Data.Folders;
 using System.Data;
 using MyOE.Data.Filters;
-using MyOE.Data.Resources;
 using MyOE.Data.Messages.Categories;
 using MyOE.Utils;
 using MyOE.UI.Controls;
 using MyOE.Utils.Message;
-using MyOE.Utils.Parsers;
 using System.Drawing;
 
 namespace MyOE.Data.Messages

@@ -5,7 +5,6 @@ using MyOE.Data.Servers;
 using MyOE.Utils;
 using MyOE.Net.IMAP;
 using MyOE.Net;
-using MyOE.Data.Repository;
 using MyOE.Data.Folders;
 using MyOEData.Properties;
 

@@ -10,7 +10,6 @@ using MyOE.Data.Messages;
 using MyOE.Data.Events;
 using MyOE.Utils.Message;
 using MyOE.Data.Folders;
-using MyOE.UI.Controls.ActionControl;
 using MyOE.Net.Proxy;
 using MyOE.Data.Contacts;
 

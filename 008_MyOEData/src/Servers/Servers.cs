@@ -4,7 +4,6 @@ using MyOE.UI.Controls;
 using MyOE.Data.RSS;
 using System.Data;
 using MyOE.Data.Identities;
-using MyOE.Data.ContactGroup;
 using MyOE.Utils;
 using System.ComponentModel;
 

@@ -2,8 +2,6 @@ using System;
 using System.Drawing;
 using System.Windows.Forms;
 
-using SolroVik.Common;
-using SolroVik.Common.ImageDepot;
 
     /// <summary>
     /// Summary description for SmoothProgressBar.

@@ -8,22 +8,16 @@ using System.Windows.Forms;
 using MyOE.Properties;
 
 using MyOE.Adapter;
-using MyOE.Mailer;
-using MyOE.Mailer.Imap;
-using MyOE.Mailer.Flags;
 
 using MyOE.Data;
 using MyOE.Data.Composite;
 using MyOE.Data.Contacts;
 using MyOE.Utils;
-using MyOE.Utils.Html;
-using MyOE.Data.SearchCriterias;
 using MyOE.Data.Messages;
 using MyOE.UI;
 using MyOE.Data.Messages.Categories;
 using MyOE.Data.Folders;
 using MyOE.UI.Contacts;
-using MyOE.UI.UndoSystem;
 
 namespace MyOE.UI.Controls
 {

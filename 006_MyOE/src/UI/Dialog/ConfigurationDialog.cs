@@ -8,13 +8,11 @@ using System.Text;
 using System.Windows.Forms;
 
 using WRM.Windows.Forms;
-using WRM.Windows.Forms.Design;
 
 using MyOE.Data;
 using MyOE.UI.Controls;
 using MyOE.Data.Property;
 using MyOE.Data.Servers;
-using MyOE.Data.Exceptions;
 using MyOE.Plugins;
 
 

@@ -12,7 +12,6 @@ using MyOE.Net.IMAP;
 using System.Windows.Forms;
 using MyOE.Net.FTP;
 using MyOE.Net.Proxy;
-using MyOE.Net.Proxy.Detector;
 using MyOE.Net;
 
 namespace MyOE.UI.Dialog

@@ -1,6 +1,5 @@
 using System;
 using MyOE.Data;
-using MyOE.Data.Repository;
 using MyOE.Data.Servers;
 using MyOE.Net.IMAP;
 using MyOE.UI.Controls;

@@ -4,7 +4,6 @@ using System.Collections;
 using System.Windows.Forms;
 
 using MyOE.UI.Controls;
-using MyOE.UI.Explorer;
 using MyOE.UI;
 using MyOE.Adapter;
 using MyOE.Properties;

@@ -3,14 +3,8 @@ using System.Drawing;
 using System.ComponentModel;
 using System.Windows.Forms;
 using MyOE;
-using MyOE.Data.Filter;
-using MyOE.Data.Tables;
-using MyOE.Data.Print;
-using MyOE.Data.Dashboard;
 using MyOE.Data.Messages;
 using MyOE.Utils;
-using MyOE.UI.Rule;
-using MyOE.Config;
 
 
 namespace MyOE.UI.Controls.Field

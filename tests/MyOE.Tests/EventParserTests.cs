@@ -1,0 +1,30 @@
+using System;
+using MyOE.Data.Events;
+using Xunit;
+
+namespace MyOE.Tests
+{
+    public class EventParserTests
+    {
+        [Fact]
+        public void QuickEventTextGivesItsTimeRangeAndDescription()
+        {
+            EventInfo info = EventParser.GetEventInfo("lunch tomorow 12:30 to 13:30");
+            DateTime tomorrow = DateTime.Today.AddDays(1);
+            Assert.Equal(tomorrow.AddHours(12).AddMinutes(30), info.StartDate);
+            Assert.Equal(tomorrow.AddHours(13).AddMinutes(30), info.EndDate);
+            Assert.False(info.WholeDay);
+            Assert.Equal("lunch", info.Description);
+        }
+
+        [Fact]
+        public void WeekdayWithoutTimeIsAWholeDayInTheCurrentWeek()
+        {
+            EventInfo info = EventParser.GetEventInfo("meeting friday");
+            DateTime friday = DateTime.Today.AddDays(5 - (int)DateTime.Today.DayOfWeek);
+            Assert.Equal(friday, info.StartDate);
+            Assert.True(info.WholeDay);
+            Assert.Equal("meeting", info.Description);
+        }
+    }
+}
