@@ -6,7 +6,6 @@ using System.Windows.Forms.Design;
 using System.Drawing;
 using System.Windows.Forms;
 using System.Drawing.Drawing2D;
-using PluginsInterfaces;
 
 #endregion
 

@@ -459,6 +459,7 @@ namespace CalendarControl
 			base.OnMouseUp (e);
 		}
 
+		public enum CalendarSelectionMode {SelectSingleDay, SelectWholeWeek, SelectWholeMonth}
 		private CalendarSelectionMode _selectionMode=CalendarSelectionMode.SelectSingleDay;
 		
 		public CalendarSelectionMode SelectionMode
