@@ -647,7 +647,7 @@ namespace Calendar
                         else if ((x1 + width) > ClientRectangle.Width)
                         {
                             item.Rects.Add(new Rectangle(x1 + 2, HeaderHeight 
-                                + (position * EventHeight) + (line * RowHeight), maxW - x1 - 2, EventHeight));
+                                + HeaderHeightOffset + (position * EventHeight) + (line * RowHeight), maxW - x1 - 2, EventHeight));
 
                             width -= maxW - x1;
                             do
