@@ -100,11 +100,12 @@ namespace Calendar
 
 		public override void DrawTemporaryAppointment(Graphics g, Appointment apt)
 		{
-			using (Brush b = new SolidBrush(Color.FromArgb(90, SystemColors.Highlight)))
+			using (Brush b = new SolidBrush(Color.FromArgb(90, apt.BorderColor)))
+			using (Pen p = new Pen(apt.BorderColor))
 				foreach (Rectangle r in apt.Rects)
 				{
 					g.FillRectangle(b, r);
-					g.DrawRectangle(SystemPens.Highlight, r.X, r.Y, r.Width - 1, r.Height - 1);
+					g.DrawRectangle(p, r.X, r.Y, r.Width - 1, r.Height - 1);
 				}
 		}
 
