@@ -1,7 +1,7 @@
 using System.Xml;
 using RSSReader.Core.Filters;
 using RSSReader.Core.Modules;
-using SolroVik.Utils;
+using MyOE.Utils;
 
 namespace RSSReader.Core
 {

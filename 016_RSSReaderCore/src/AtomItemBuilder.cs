@@ -1,5 +1,5 @@
 using System.Xml;
-using SolroVik.Utils;
+using MyOE.Utils;
 using RSSReader.Core.Modules;
 
 namespace RSSReader.Core

@@ -1,6 +1,6 @@
 using System;
 using System.Xml;
-using SolroVik.Utils;
+using MyOE.Utils;
 using RSSReader.Core.Filters;
 using RSSReader.Core.Modules;
 
@@ -193,6 +193,16 @@ namespace RSSReader.Core
 			}
 
 			return ret;
+		}
+
+		/// <summary>
+		/// Keeps a channel element the format has no field for (rating, cloud, textInput,
+		/// skipHours, skipDays) as its XML, under its local name.
+		/// </summary>
+		protected virtual bool SetFeedProperty(XmlDocument doc, XmlNode node, ref Feed feed)
+		{
+			feed.Properties[node.LocalName] = node.OuterXml;
+			return true;
 		}
 
 		protected abstract IRSSModule[] GetRSSModules();
