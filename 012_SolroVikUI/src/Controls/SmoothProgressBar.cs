@@ -6,7 +6,7 @@ using System.Windows.Forms;
     /// <summary>
     /// Summary description for SmoothProgressBar.
     /// </summary>
-namespace SolroVik.UI.Controls {
+namespace MyOE.UI.Controls {
     /// <summary>
     /// Draws its own fill and border on every paint, with no system background, so changes of
     /// value, range or size repaint without flicker.
@@ -126,9 +126,9 @@ namespace SolroVik.UI.Controls {
             // The clip keeps the gradient to the filled share; it is reset so the border spans the
             // full control.
             e.Graphics.SetClip(rect);
-            SolroVik.UI.Helper.SolroVikRenderer.DrawGradientBackSelected(e.Graphics, this.ClientRectangle);
+            MyOE.UI.Helper.MyOERenderer.DrawGradientBackSelected(e.Graphics, this.ClientRectangle);
             e.Graphics.ResetClip();
-            SolroVik.UI.Helper.SolroVikRenderer.DrawGradientBorderSelected(e.Graphics, this.ClientRectangle);
+            MyOE.UI.Helper.MyOERenderer.DrawGradientBorderSelected(e.Graphics, this.ClientRectangle);
         }
 
         private Color _progressColor = SystemColors.Highlight;

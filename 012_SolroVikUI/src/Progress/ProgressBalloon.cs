@@ -3,10 +3,10 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
-using SolroVik.Utils;
+using MyOE.Utils;
 using BalloonLibrary;
 
-namespace SolroVik.UI.Progress
+namespace MyOE.UI.Progress
 {
 	/// <summary>
 	/// Top-level progress sink: each job is a ProgressLine docked in progressPanel, and child lines

@@ -3,17 +3,17 @@ using System.IO;
 using System.Drawing;
 using System.ComponentModel;
 using System.Windows.Forms;
-using SolroVik.Utils;
-using SolroVik.UI.Controls;
+using MyOE.Utils;
+using MyOE.UI.Controls;
 
-namespace SolroVik.UI.Progress
+namespace MyOE.UI.Progress
 {
 	/// <summary>
 	/// 进程行
 	/// </summary>
 	public class ProgressLine : System.Windows.Forms.UserControl, IParentProgressNotification
 	{
-		private SolroVik.UI.Controls.SmoothProgressBar progressBar;
+		private MyOE.UI.Controls.SmoothProgressBar progressBar;
 		private System.Windows.Forms.Label statusText;
 		private System.Windows.Forms.Panel taskPanel;
 		private System.Windows.Forms.PictureBox btnShowDetails;
@@ -60,7 +60,7 @@ namespace SolroVik.UI.Progress
 			this.errorImage = new System.Windows.Forms.PictureBox();
 			this.taskPanel = new System.Windows.Forms.Panel();
 			this.btnShowDetails = new System.Windows.Forms.PictureBox();
-			this.progressBar = new SolroVik.UI.Controls.SmoothProgressBar();
+			this.progressBar = new MyOE.UI.Controls.SmoothProgressBar();
 			((System.ComponentModel.ISupportInitialize)(this.errorImage)).BeginInit();
 			((System.ComponentModel.ISupportInitialize)(this.btnShowDetails)).BeginInit();
 			this.SuspendLayout();
