@@ -44,6 +44,8 @@ namespace BalloonLibrary
 			ShowInTaskbar = false;
 			StartPosition = FormStartPosition.Manual;
 			BackColor = SystemColors.Info;
+			// Sizes follow InnerRectangle; scaling to the system font would break that link.
+			AutoScale = false;
 			_closeButton.Text = "x";
 			_closeButton.TextAlign = ContentAlignment.MiddleCenter;
 			_closeButton.Size = new Size(14, 14);
