@@ -6,7 +6,7 @@ using System.Collections.Generic;
 
 namespace MyOE.Utils.Message
 {
-    public class MessageParser : Common, ICommon
+    public class MessageParser : Common, ICommon, IMessageParser
     {
         /// <summary>
         /// Parses a message or MIME entry in string form

@@ -69,7 +69,7 @@ namespace MyOE.Utils.Message
             get{
                 // Characters outside the listed categories, such as control characters, become
                 // spaces, including every later occurrence of the same character.
-                string fn = MyOE.Utils.Common.QDecode(Encoding.Default,_FileName);
+                string fn = Common.QDecode(Encoding.Default,_FileName);
                 for (int i = 0; i < fn.Length; i++)
                 {
                     if (!char.IsLetterOrDigit(fn[i]) && !char.IsPunctuation(fn[i]) && !char.IsSeparator(fn[i]) && !char.IsSymbol(fn[i]) && !char.IsWhiteSpace(fn[i]))
@@ -195,7 +195,7 @@ namespace MyOE.Utils.Message
                     {
                         // Soft line breaks ("=" at line end) are removed before decoding.
                         string str = this.Content.ReadToEnd().Replace("=\r\n","");
-                        return Util.ByteFromString(MyOE.Utils.Common.QDecode(Encoding.Default, str));
+                        return Util.ByteFromString(Common.QDecode(Encoding.Default, str));
                     }
                     return Util.ByteFromString(this.Content.ReadToEnd());
                 }
@@ -267,7 +267,7 @@ namespace MyOE.Utils.Message
                 RegistryKey registryKey = classesRoot.OpenSubKey(extension);
                 if (registryKey == null)
                 {
-                    return result;
+                    return Type.GetType("Mono.Runtime") == null ? result : System.Web.MimeMapping.GetMimeMapping(path);
                 }
                 result = registryKey.GetValue("Content Type", "application/unknown").ToString();
                 registryKey = null;
