@@ -83,6 +83,7 @@ namespace MyOE.Net.Proxy
             // Reads the per-user Internet Settings. A PAC URL stored there takes precedence over
             // the manual proxy.
             var key = Registry.CurrentUser.OpenSubKey(@"Software\Microsoft\Windows\CurrentVersion\Internet Settings");
+            if (key == null) return null; // none under Mono: no system proxy, go direct
             var pacUrl = key.GetValue("AutoConfigURL") as string;
             if(string.IsNullOrEmpty(pacUrl))
             {

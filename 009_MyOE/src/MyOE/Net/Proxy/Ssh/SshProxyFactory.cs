@@ -6,8 +6,8 @@ using System.Timers;
 using System.IO;
 using Org.Mentalis.Network.ProxySocket;
 
-using SolroVik.Net.Proxy;
-using SolroVik.Data.Servers;
+using MyOE.Net.Proxy;
+using MyOE.Data.Servers;
 using Tamir.SharpSsh.java;
 using Tamir.SharpSsh.java.net;
 using Tamir.SharpSsh.jsch;
@@ -16,7 +16,7 @@ using Proxy = Tamir.SharpSsh.jsch.Proxy;
 using Session = Tamir.SharpSsh.jsch.Session;
 using Socket = Tamir.SharpSsh.java.net.Socket;
 
-namespace SolroVik.Net.Proxy.Ssh
+namespace MyOE.Net.Proxy.Ssh
 {
     /// <summary>
     /// Reuses one SSH session per "user@host" key across all callers, so several targets share a

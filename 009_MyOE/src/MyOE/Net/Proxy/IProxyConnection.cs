@@ -2,7 +2,7 @@ using System;
 using System.IO;
 using System.Net.Sockets;
 
-namespace SolroVik.Net.Proxy
+namespace MyOE.Net.Proxy
 {
     public interface IProxyConnection : IDisposable
     {

@@ -1,6 +1,6 @@
-using SolroVik.Data.Servers;
+using MyOE.Data.Servers;
 
-namespace SolroVik.Net.Proxy
+namespace MyOE.Net.Proxy
 {
     public interface IProxyFactory
     {

@@ -1,4 +1,4 @@
-namespace SolroVik.Net.NNTP {
+namespace MyOE.Net.NNTP {
     /// <summary>
     /// Called once for each group in a newsgroup list; max and min are the group's article number
     /// bounds.
