@@ -242,10 +242,11 @@ namespace MyOE.Net.IMAP
 
     void AuthPlain()
     {
-      // Login and password are sent space-separated on the LOGIN line. The first reply line must
-      // be the tagged OK.
+      // Login and password are sent space-separated on the LOGIN line. After any untagged lines
+      // (dovecot's * CAPABILITY), the reply line must be the tagged OK.
       SendCommand("LOGIN " + Login + " " + Password);
       string l = ReceiveLine();
+      while (l.StartsWith("* ")) l = ReceiveLine();
       if (!l.StartsWith(LastTag + "OK"))
       {
         m_Authenticated = false;
