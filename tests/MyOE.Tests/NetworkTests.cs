@@ -45,7 +45,7 @@ namespace MyOE.Tests
         {
             var srv = new LoopbackServer("* OK IMAP ready",
                 "> A1 CAPABILITY", "* CAPABILITY IMAP4rev1 AUTH=PLAIN\r\nA1 OK done",
-                "> A2 LOGIN bob secret", "A2 OK logged in",
+                "> A2 LOGIN bob secret", "* CAPABILITY IMAP4rev1 IDLE\r\nA2 OK logged in",
                 "> A3 LIST \"\" \"*\"", "* LIST (\\HasNoChildren) \"/\" \"INBOX\"\r\n* LIST (\\Noselect) \"/\" \"Old\"\r\n* LIST () \"/\" \"Envoy&AOk-s\"\r\nA3 OK done",
                 "> A4 SELECT \"Envoy&AOk-s\"", "* 2 EXISTS\r\n* OK [UIDVALIDITY 7]\r\nA4 OK [READ-WRITE] done",
                 "> A5 UID FETCH 1:* (FLAGS RFC822.SIZE)", "* 1 FETCH (UID 11 FLAGS (\\Seen) RFC822.SIZE 300)\r\n* 2 FETCH (UID 12 FLAGS () RFC822.SIZE 450)\r\nA5 OK done",
