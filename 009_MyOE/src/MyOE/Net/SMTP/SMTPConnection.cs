@@ -71,7 +71,7 @@ namespace MyOE.Net.SMTP
 
     public override void Disconnect()
     {
-      if (Connected) Reply("QUIT", "221");
+      if (Connected) Reply("QUIT", "");
       base.Disconnect();
     }
   }
