@@ -14,11 +14,18 @@ namespace MyOE.Data.Events
         {
             CalendarService ret = new CalendarService("MyOE.NET www.projects.example/myoe");
 
-            ret.Credentials = new System.Net.NetworkCredential(username, password);
+            ret.Credentials = new GDataCredentials(username, password);
             // The cast assumes the service's default request factory, which retries failed
             // requests up to 5 times.
             GDataGAuthRequestFactory gauthRequest = ret.RequestFactory as GDataGAuthRequestFactory;
             gauthRequest.NumberOfRetries = 5;
+            // A stand-in service (e.g. on 127.0.0.1) is signed in to at this address and reached over plain http.
+            string clientLogin = GlobalRepositories.Parameter["google.clientlogin"];
+            if (!string.IsNullOrEmpty(clientLogin))
+            {
+                gauthRequest.Handler = clientLogin;
+                gauthRequest.UseSSL = false;
+            }
             // Uses the system proxy for the Google feed address, if one is set, with the current
             // user's credentials.
             string proxyDetail = AutoProxy.GetProxyForUrl("http://www.google.com/calendar/feeds/");
