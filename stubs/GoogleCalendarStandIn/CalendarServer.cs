@@ -103,9 +103,7 @@ namespace GoogleCalendarStandIn
                     Events[n] = sent;
                 }
                 r.ContentType = "application/atom+xml";
-                XElement x = entry || q.HttpMethod != "GET" ? Entry(feed, n) : new XElement(Atom + "feed",
-                    new XElement(Atom + "id", feed), new XElement(Atom + "title", "Calendar"), new XElement(Atom + "updated", XmlConvert.ToString(DateTime.Now, XmlDateTimeSerializationMode.Local)),
-                    Events.Keys.Select(k => Entry(feed, k)));
+                XElement x = entry || q.HttpMethod != "GET" ? Entry(feed, n) : new XElement(Atom + "feed", Events.Keys.Select(k => Entry(feed, k)));
                 reply = x.ToString();
             }
             byte[] b = Encoding.UTF8.GetBytes(reply);
