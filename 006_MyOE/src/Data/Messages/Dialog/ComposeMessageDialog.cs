@@ -24,7 +24,6 @@ using HtmlDocument = MIL.Html.HtmlDocument;
 using HtmlElement = MIL.Html.HtmlElement;
 
 using quavitra;
-using global::MyOE.Utils.Message.Encoding;
 using global::MyOE.UI.Controls.Field;
 
 namespace MyOE.Data.Messages.Dialog
