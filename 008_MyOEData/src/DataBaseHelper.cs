@@ -12,7 +12,7 @@ using MyOE.Utils;
 namespace MyOE.Data
 {
 	public sealed class DatabaseHelper {
-        private static IDataBase _currentDatabase = new AccessDatabase();
+        private static IDataBase _currentDatabase = (IDataBase)Activator.CreateInstance(Type.GetType(System.Configuration.ConfigurationManager.AppSettings["database"] ?? "MyOE.Data.AccessDatabase", true));
         /// <summary>
         /// The semaphore starts with zero slots and the static constructor opens five, allowing up
         /// to five concurrent database operations.
