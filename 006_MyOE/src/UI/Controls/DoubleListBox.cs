@@ -46,7 +46,6 @@ namespace MyOE.UI.Controls
         {
             Button b = new Button();
             b.Text = text;
-            b.Anchor = AnchorStyles.Top;
             b.Bounds = new System.Drawing.Rectangle(4, 8 + row * 28, 52, 24);
             b.Click += click;
             _buttons.Controls.Add(b);
