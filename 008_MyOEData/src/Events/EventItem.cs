@@ -198,6 +198,7 @@ namespace MyOE.Data.Events
         {
             Opaque = 0,
             Available = 1,
+            OPAQUE = Opaque, None = Opaque, TRANSPARENT = Available, Tentative = Available,
         }
 
         /// <summary>

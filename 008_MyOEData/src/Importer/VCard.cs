@@ -171,7 +171,7 @@ namespace MyOE.Data.Importer
 				if (encoding.ToLower(CultureInfo.InvariantCulture).Equals("base64")) {
 					return Util.StringFromByte(Convert.FromBase64String(values));
 				} else if (encoding.ToLower(CultureInfo.InvariantCulture).Equals("quoted-printable")) {
-					Common.QDecode(System.Text.Encoding.Unicode, values);
+					MyOE.Utils.Message.Common.QDecode(System.Text.Encoding.Unicode, values);
 					return values;
 				} else {
 					return values;

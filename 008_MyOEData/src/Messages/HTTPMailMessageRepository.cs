@@ -4,6 +4,7 @@ using MyOE.Data.Servers;
 using System.Collections;
 using Hotmail;
 using MyOE.Utils;
+using MyOE.UI.Controls;
 
 namespace MyOE.Data.Messages
 {

@@ -1677,6 +1677,7 @@ namespace MyOE.Data.Messages
 		}
 
 		private ItemMessageContentType _contenttype;
+		public bool bDisplayed;
 		
 		#region Public Methods
 

@@ -1,6 +1,7 @@
 using System;
 using System.Drawing;
 using MyOE.Utils;
+using MyOE.UI.Controls;
 using System.Windows.Forms;
 using MyOE.Data.Folders;
 using MyOE.Data.Messages.Categories;

@@ -456,9 +456,9 @@ namespace MyOE.Data.RSS
             {
 
                 RSSRepository repo = ((RSSRepository)Owner);
-                if (repo.EnclosureDownload == EnclosureDownloadType.None) return;
+                if (repo.EnclosureDownload == EnclosureDownloadType.DoNotDownload) return;
                 string outFileName = null;
-                byte[] binary = AutoProxy.DownloadContent(EnclosureUrl, out outFileName, progress);
+                byte[] binary = AutoProxy.DownloadContent(EnclosureUrl, ref outFileName, progress);
                 if (repo.EnclosureDownload == EnclosureDownloadType.InDatabase)
                 {
                     Enclosure = binary;

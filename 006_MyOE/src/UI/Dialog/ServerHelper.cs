@@ -167,7 +167,7 @@ namespace MyOE.UI.Dialog
             item.ServerDNS = server;
             item.Caption = item.ServerDNS;
             item.ServerType = "pop";
-            item.ServerBehaviour = ServerBehaviour.POP;
+            item.ServerBehaviour = ServerBehaviour.LeaveMessageOnServer;
             item.UserName = userid;
             item.Password = password;
             item.Port = port;
@@ -293,7 +293,7 @@ namespace MyOE.UI.Dialog
             item.ServerDNS = server;
             item.Caption = item.ServerDNS;
             item.ServerType = "imap";
-            item.ServerBehaviour = ServerBehaviour.POP;
+            item.ServerBehaviour = ServerBehaviour.LeaveMessageOnServer;
             item.UserName = userid;
             item.Password = password;
             item.Port = port;

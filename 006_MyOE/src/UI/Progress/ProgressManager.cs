@@ -252,7 +252,7 @@ namespace MyOE.UI.Progress
 			// then disposes only its own repository; nothing else may use r after Add returns.
 			threadDelegate = delegate 
 			{
-				r.UpdateFromServer(Repository.UpdateType.Force, notify);
+				r.UpdateFromServer(Repository.UpdateType.Full, notify);
 				r.Dispose();
 			};
 

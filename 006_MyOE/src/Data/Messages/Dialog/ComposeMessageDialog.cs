@@ -1583,7 +1583,7 @@ namespace MyOE.Data.Messages.Dialog
         {
             get
             {
-                return ItemContentFormat.Html;
+                return ItemContentFormat.HtmlOnly;
             }
         }
 
