@@ -230,7 +230,10 @@ public class Global
                     // onto the UI thread through Invoke.
                     MethodInvoker worker = delegate()
                         {
-                            Global.SetForegroundWindow(MyOE.UI.MainWindow.Instance.Handle);
+                            if (Type.GetType("Mono.Runtime") != null)
+                                MyOE.UI.MainWindow.Instance.Activate();
+                            else
+                                Global.SetForegroundWindow(MyOE.UI.MainWindow.Instance.Handle);
                         };
                     MyOE.UI.MainWindow.Instance.Invoke(worker);
                 }
@@ -296,6 +299,9 @@ public class Global
             // The named mutex enforces a single instance. Only the first process gets createdNew
             // true and goes on; later launches forward their work over the socket and exit.
             Mutex m = new Mutex(true, "MyOE.NET.mutex", out createdNew);
+            // Mono's named mutex is not seen by other processes: a listening event server tells.
+            if (createdNew && Type.GetType("Mono.Runtime") != null)
+                try { new TcpClient("127.0.0.1", 60000).Close(); createdNew = false; } catch { }
             if (!createdNew)
             {
                 // Arguments are joined with spaces into one event line, so a mailto link split by

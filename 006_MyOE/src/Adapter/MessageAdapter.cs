@@ -256,6 +256,7 @@ namespace MyOE.Adapter
             else
             {
                 MyOE.Data.Messages.Dialog.ViewMessageDialog dlg = new Data.Messages.Dialog.ViewMessageDialog(msg);
+                dlg.InitAcceleratorMap();
                 MyOE.UI.MainWindow.Instance.AddOwnedForm(dlg);
                 dlg.Show();
             }
