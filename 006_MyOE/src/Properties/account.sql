@@ -1,4 +1,4 @@
-CREATE TABLE parameter(paramname TEXT(255), paramvalue TEXT(255));
+CREATE TABLE parameter(paramname TEXT(255) PRIMARY KEY, paramvalue TEXT(255));
 CREATE TABLE folder(id AutoIncrement, idparent integer, itemgroup integer, ordering integer, caption TEXT(255), class TEXT(255), data TEXT(255), param MEMO, PRIMARY KEY(ID), UNIQUE(ID));
 CREATE TABLE message(id AutoIncrement, idnewsserver integer, itemgroup integer, idparent integer, category integer, folder integer, info_read integer, info_reply TEXT(255), isspam integer, messagetype integer, messageindex integer, header_mime TEXT(1), header_size integer, attachment_size integer, textcolor integer, backgroundcolor integer, header_from TEXT(255), header_to MEMO, header_cc MEMO, header_subject TEXT(255), header_newsgroup TEXT(255), header_references MEMO, header_messageid TEXT(255), headerdate DATE, receiveddate DATE, param MEMO, raw_header MEMO, raw_body MEMO, body MEMO, PRIMARY KEY(ID), UNIQUE(ID));
 CREATE TABLE newsgroup(id AutoIncrement, newsserver integer, subscribed integer, PRIMARY KEY(ID), UNIQUE(ID));
