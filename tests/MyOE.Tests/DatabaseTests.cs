@@ -87,6 +87,7 @@ namespace MyOE.Tests
 			msg.IsSpam = false; // as FilterManager does on new mail
 			msg.Category = GlobalRepositories.Categories.DefaultCategory;
 			inbox.Add(msg);                                                   // SELECT TOP 1, @@IDENTITY
+			Assert.IsType<DateTime>(((MessageItem)inbox.CreateItemFromField("id", msg.ID)).Properties["receiveddate"]);
 			Assert.Equal(1, new TodayMessageRepository("").Count);           // DateValue(Now())
 			DatabaseHelper.ExecuteNonQuery("update message set isspam=1");
 			Assert.Equal(1, new MailMessageSpamFolder("").RemoveAllItemsOlderThan(DateTime.Now.AddDays(2))); // delete *, #MM/dd/yyyy#
