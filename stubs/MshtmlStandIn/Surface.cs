@@ -1,0 +1,86 @@
+// Stand-in for the MSHTML editing surface (Windows COM, IE only): a plain text box that shows the
+// document's HTML as text and takes edits to it; the document model is Document over HtmlAgilityPack.
+using System;
+using System.Drawing;
+using System.Drawing.Printing;
+using System.Windows.Forms;
+
+namespace MshtmlStandIn
+{
+    public class Surface : RichTextBox
+    {
+        private bool _showing;
+
+        public Surface()
+        {
+            Document = new Document();
+            Document.Changed += delegate { Show(Document.Source); };
+        }
+
+        public Document Document { get; private set; }
+
+        public void Load(string html)
+        {
+            Document.Load(html);
+            Show(Document.Source);
+        }
+
+        /// <summary>Puts the caret just after the element's start tag.</summary>
+        public void MoveCaretInside(Element element)
+        {
+            string outer = element.outerHTML;
+            int at = Text.IndexOf(outer, StringComparison.Ordinal);
+            if (at >= 0)
+                Select(at + outer.IndexOf('>') + 1, 0);
+        }
+
+        /// <summary>Deletes the text from the caret up to the element's start.</summary>
+        public void DeleteUpTo(Element element)
+        {
+            int at = Text.IndexOf(element.outerHTML, SelectionStart, StringComparison.Ordinal);
+            if (at > SelectionStart)
+            {
+                Select(SelectionStart, at - SelectionStart);
+                SelectedText = "";
+            }
+        }
+
+        /// <summary>Prints the text, after the print dialog when showUI, or in a print preview.</summary>
+        public void Print(bool preview, bool showUI)
+        {
+            PrintDocument pd = new PrintDocument();
+            string text = Text;
+            int done = 0;
+            pd.PrintPage += delegate(object s, PrintPageEventArgs e)
+            {
+                int chars, lines;
+                e.Graphics.MeasureString(text.Substring(done), Font, e.MarginBounds.Size, StringFormat.GenericDefault, out chars, out lines);
+                e.Graphics.DrawString(text.Substring(done, chars), Font, Brushes.Black, e.MarginBounds, StringFormat.GenericDefault);
+                done += chars;
+                e.HasMorePages = chars > 0 && done < text.Length;
+            };
+            if (preview)
+                new PrintPreviewDialog { Document = pd }.ShowDialog();
+            else if (!showUI || new PrintDialog { Document = pd }.ShowDialog() == DialogResult.OK)
+                pd.Print();
+        }
+
+        private void Show(string html)
+        {
+            int caret = SelectionStart;
+            _showing = true;
+            Text = html;
+            _showing = false;
+            Select(Math.Min(caret, TextLength), 0);
+        }
+
+        /// <summary>Only the user's edits are told on: they are parsed into the document.</summary>
+        protected override void OnTextChanged(EventArgs e)
+        {
+            if (_showing)
+                return;
+            Document.Load(Text);
+            base.OnTextChanged(e);
+        }
+    }
+}
