@@ -61,23 +61,44 @@ namespace MshtmlStandIn
             };
             if (preview)
                 new PrintPreviewDialog { Document = pd }.ShowDialog();
-            else if (!showUI || new PrintDialog { Document = pd }.ShowDialog() == DialogResult.OK)
-                pd.Print();
+            else
+            {
+                // Without a printer this tells the user so, as the print preview does.
+                try
+                {
+                    if (!showUI || new PrintDialog { Document = pd }.ShowDialog() == DialogResult.OK)
+                        pd.Print();
+                }
+                catch (InvalidPrinterException e)
+                {
+                    MessageBox.Show(e.Message);
+                }
+            }
         }
 
+        /// <summary>
+        /// Shows the changed document. The caret keeps its place before the change, or its distance
+        /// from the end after it, and never stands inside a tag that the change cut.
+        /// </summary>
         private void Show(string html)
         {
-            int caret = SelectionStart;
+            string old = Text;
+            int caret = SelectionStart, same = 0;
+            while (same < old.Length && same < html.Length && old[same] == html[same])
+                same++;
+            int open = same > 0 ? html.LastIndexOf('<', same - 1) : -1;
+            if (open > html.LastIndexOf('>', Math.Max(same - 1, 0)))
+                same = open;
             _showing = true;
             Text = html;
             _showing = false;
-            Select(Math.Min(caret, TextLength), 0);
+            Select(caret <= same ? caret : Math.Max(same, html.Length - (old.Length - caret)), 0);
         }
 
         /// <summary>Only the user's edits are told on: they are parsed into the document.</summary>
         protected override void OnTextChanged(EventArgs e)
         {
-            if (_showing)
+            if (_showing || Text == (Document.Source ?? ""))
                 return;
             Document.Load(Text);
             base.OnTextChanged(e);
