@@ -14,7 +14,7 @@ namespace MshtmlStandIn
         public Surface()
         {
             Document = new Document();
-            Document.Changed += delegate { Show(Document.Source); };
+            Document.Changed += delegate { Display(Document.Source); };
         }
 
         public Document Document { get; private set; }
@@ -22,7 +22,7 @@ namespace MshtmlStandIn
         public void Load(string html)
         {
             Document.Load(html);
-            Show(Document.Source);
+            Display(Document.Source);
         }
 
         /// <summary>Puts the caret just after the element's start tag.</summary>
@@ -80,7 +80,7 @@ namespace MshtmlStandIn
         /// Shows the changed document. The caret keeps its place before the change, or its distance
         /// from the end after it, and never stands inside a tag that the change cut.
         /// </summary>
-        private void Show(string html)
+        private void Display(string html)
         {
             string old = Text;
             int caret = SelectionStart, same = 0;
