@@ -4,6 +4,7 @@ using System.Data;
 using System.Windows.Forms;
 using MyOE.UI.Controls;
 using MyOE.Utils;
+using MyOE.Data.Archiving;
 
 namespace MyOE.Data.Folders
 {
@@ -19,7 +20,6 @@ namespace MyOE.Data.Folders
 		public FolderItem(Hashtable properties, Repository owner) : base(properties, owner) { }
 
 		public string ClassName { get { return (string)Properties["class"]; } set { Properties["class"] = value; _testRepository = null; } }
-		public string Caption { get { return (string)Properties["caption"]; } set { Properties["caption"] = value; } }
 		public string Data { get { return (string)Properties["data"]; } set { Properties["data"] = value; _testRepository = null; } }
 
 		/// <summary>
@@ -40,7 +40,7 @@ namespace MyOE.Data.Folders
 
 		public string Icon { get { return Param["icon"]; } set { Param["icon"] = value; } }
 		public bool DisplaySpam { get { return Param["displayspam"] == "1"; } set { Param["displayspam"] = value ? "1" : "0"; } }
-		public bool Archivable { get { return Param["archivable"] == "1"; } set { Param["archivable"] = value ? "1" : "0"; } }
+		public IArchivable Archivable { get { return CreateRepository() as IArchivable; } }
 		public DisplayMode ItemsDisplayMode { get { return (DisplayMode)ParamInt("displaymode"); } set { Param["displaymode"] = ((int)value).ToString(); } }
 		public GroupingType ItemsGroupingType { get { return (GroupingType)ParamInt("groupingtype"); } set { Param["groupingtype"] = ((int)value).ToString(); } }
 		public SortOrder ItemsSortOrder { get { return (SortOrder)ParamInt("sortorder"); } set { Param["sortorder"] = ((int)value).ToString(); } }

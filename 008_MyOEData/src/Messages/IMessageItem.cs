@@ -9,7 +9,7 @@ namespace MyOE.Data.Messages
 	/// <summary>
 	/// A mail or news message as the plug-ins see it.
 	/// </summary>
-	public interface IMessageItem
+	public interface IMessageItem : IItem
 	{
 		string ID { get; set; }
 		MailAddress From { get; set; }

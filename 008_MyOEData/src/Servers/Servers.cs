@@ -230,7 +230,7 @@ namespace MyOE.Data.Servers
             }
         }
 
-		public string Caption
+		public override string Caption
 		{
 			get
 			{

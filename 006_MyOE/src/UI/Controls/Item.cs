@@ -84,6 +84,12 @@ namespace MyOE.UI.Controls
             set { Properties["id"] = value; }
         }
 
+        public virtual string Caption
+        {
+            get { return Properties["caption"] as string; }
+            set { Properties["caption"] = value; }
+        }
+
         public virtual string LinkID
         {
             get { return ID; }

@@ -13,7 +13,7 @@ namespace MyOE.UI.Controls
         /// Refills the list with one entry per item, showing the value of the given property; an
         /// empty or null list leaves the box disabled with nothing selected.
         /// </summary>
-        public void SetContent(global::ItemList list, String field)
+        public void SetContent(ItemList list, String field)
         {
             Items.Clear();
             try
