@@ -67,6 +67,8 @@ namespace MyOE.Data.Messages
 								msg = CreateFromString(pop.RetrieveMessage(i + 1, null));
 							msg.Uid = uidls[i];
 							msg.Group = Group;
+							// Folders list isspam=0 only; the spam filter may flip it on the add event.
+							msg.IsSpam = false;
 							AsyncAdd(msg);
 						}
 						// A header-only message stays on the server until its body is fetched.
