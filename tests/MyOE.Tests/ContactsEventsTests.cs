@@ -1,0 +1,123 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Drawing;
+using System.IO;
+using MyOE.Data.Contacts;
+using MyOE.Data.Events;
+using MyOE.Data.Messages.Categories;
+using Xunit;
+
+namespace MyOE.Tests
+{
+    [Collection("Database")]
+    public class ContactsEventsTests
+    {
+        public ContactsEventsTests()
+        {
+            DatabaseTests.NewDatabase();
+        }
+
+        static ContactItem NewContact(string name, params string[] mails)
+        {
+            ContactItem c = new ContactItem(new Hashtable(), GlobalRepositories.Contacts);
+            c.Name = name;
+            c.Email = mails;
+            GlobalRepositories.Contacts.Add(c);
+            GlobalRepositories.Contacts.CreateListFromDB();
+            return ContactItem.FromString(c.ID);
+        }
+
+        [Fact]
+        public void CategoryContactAndGroupComeBackFromTheDatabase()
+        {
+            CategoryItem cat = new CategoryItem(new Hashtable(), GlobalRepositories.ContactCategories);
+            cat.Name = "Friends";
+            cat.Color = Color.Red;
+            GlobalRepositories.ContactCategories.Add(cat);
+            GlobalRepositories.ContactCategories.CreateListFromDB();
+
+            ContactItem c = NewContact("Grouped", "g@example.org");
+            c.Category = cat;
+            c.Commit();
+
+            ContactGroupItem g = new ContactGroupItem(new Hashtable(), GlobalRepositories.ContactGroups);
+            g.Label = "Team";
+            g.Contacts = new List<ContactItem> { c };
+            GlobalRepositories.ContactGroups.Add(g);
+
+            ContactCategoryRepository cats = new ContactCategoryRepository("");
+            cats.CreateListFromDB();
+            Assert.Equal("Friends", cats[cat.ID].Name);
+            Assert.Equal(Color.Red.ToArgb(), cats[cat.ID].Color.ToArgb());
+            Assert.Equal("None", cats.DefaultCategory.Name);
+
+            GlobalRepositories.Contacts.CreateListFromDB();
+            Assert.Equal(cat.ID, ContactItem.FromString(c.ID).Category.ID);
+
+            ContactGroupRepository groups = new ContactGroupRepository("");
+            groups.CreateListFromDB();
+            ContactGroupItem g2 = (ContactGroupItem)groups[g.ID];
+            Assert.Equal("Team", g2.Label);
+            Assert.Equal(c.ID, Assert.Single(g2.Contacts).ID);
+
+            g2.RemoveContact(g2.Contacts[0]);
+            g2.Commit();
+            groups.CreateListFromDB();
+            Assert.Empty(((ContactGroupItem)groups[g.ID]).Contacts);
+        }
+
+        [Fact]
+        public void ContactIsFoundByEitherOfItsAddresses()
+        {
+            ContactItem c = NewContact("Two", "one@example.org", "two@example.net");
+            Assert.Equal(c.ID, ContactItem.FromMail("ONE@example.org").ID);
+            Assert.Equal(c.ID, ContactItem.FromMail("two@example.net").ID);
+        }
+
+        static List<EventItem> Listed(string title, DateTime begin, DateTime end)
+        {
+            EventRepository er = new EventRepository();
+            er.BeginDate = begin;
+            er.EndDate = end;
+            er.CreateListFromDB();
+            List<EventItem> l = new List<EventItem>();
+            foreach (EventItem e in er.Items)
+                if (e.Title == title)
+                    l.Add(e);
+            return l;
+        }
+
+        [Fact]
+        public void ImportedVCalendarEventListsInItsDateRange()
+        {
+            string path = Path.GetTempFileName();
+            File.WriteAllText(path, "BEGIN:VCALENDAR\r\nBEGIN:VEVENT\r\nUID:abc-1\r\nSUMMARY:Review\\, final\r\n" +
+                "DTSTART:20300310T140000\r\nDURATION:PT1H30M\r\nEND:VEVENT\r\nEND:VCALENDAR\r\n");
+            EventItem e = Assert.Single(EventRepository.ImportVCalendar(path));
+            e.Owner.Add(e);
+
+            EventItem listed = Assert.Single(Listed("Review, final", new DateTime(2030, 3, 10), new DateTime(2030, 3, 11)));
+            Assert.Equal(new DateTime(2030, 3, 10, 15, 30, 0), listed.EndDate);
+            Assert.Equal("abc-1", listed.Guid);
+            Assert.Empty(Listed("Review, final", new DateTime(2030, 3, 11), new DateTime(2030, 3, 12)));
+        }
+
+        [Fact]
+        public void WeeklyEventListsOneInstancePerWeekInTheRange()
+        {
+            EventRepository er = new EventRepository();
+            EventItem e = new EventItem(er);
+            e.Title = "Weekly";
+            e.BeginDate = new DateTime(2031, 1, 6, 9, 0, 0);
+            e.EndDate = new DateTime(2031, 1, 6, 10, 0, 0);
+            e.RecurrencePattern = "FREQ=WEEKLY;COUNT=4";
+            er.Add(e);
+
+            List<EventItem> l = Listed("Weekly", new DateTime(2031, 1, 10), new DateTime(2031, 3, 1));
+            Assert.Equal(new[] { new DateTime(2031, 1, 13, 9, 0, 0), new DateTime(2031, 1, 20, 9, 0, 0), new DateTime(2031, 1, 27, 9, 0, 0) },
+                l.ConvertAll(x => x.BeginDate));
+            Assert.Equal(new DateTime(2031, 1, 27, 10, 0, 0), l[2].EndDate);
+        }
+    }
+}
