@@ -17,7 +17,7 @@ namespace MyOE.Dialog
 
 		public AddEditEventsSourceDlg()
 		{
-			DialogLayout.Setup(this, "Calendar", 400, 210);
+			DialogLayout.Setup(this, "Calendar", 400, 220);
 			int y = 10;
 			DialogLayout.Row(this, "Title", title, ref y);
 			DialogLayout.Row(this, "URL", url, ref y);

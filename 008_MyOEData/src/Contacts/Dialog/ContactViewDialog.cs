@@ -20,7 +20,7 @@ namespace MyOE.Data.Contacts.Dialog
 
 		public ContactViewDialog()
 		{
-			DialogLayout.Setup(this, "Contact", 420, 370);
+			DialogLayout.Setup(this, "Contact", 420, 390);
 			int y = 10;
 			DialogLayout.Row(this, "First name", firstname, ref y);
 			DialogLayout.Row(this, "Name", name, ref y);

@@ -78,9 +78,12 @@ namespace MyOE.Data.Servers.Dialog
 			return i < 0 ? 0 : (withSsl ? sslPorts : ports)[i];
 		}
 
+		/// <summary>
+		/// Shows the server's settings; _current is set last so that loading SSL moves no port.
+		/// </summary>
 		void Fill(ServerItem s)
 		{
-			_current = s;
+			_current = null;
 			fields.Enabled = s != null;
 			if (s == null)
 				return;
@@ -107,6 +110,7 @@ namespace MyOE.Data.Servers.Dialog
 			remotePath.Enabled = publicUrl.Enabled = s.ServerType == "ftp";
 			remotePath.Text = s.RemotePath;
 			publicUrl.Text = s.Param["publicurl"];
+			_current = s;
 		}
 
 		/// <summary>
