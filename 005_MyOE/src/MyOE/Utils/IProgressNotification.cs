@@ -14,7 +14,7 @@ namespace MyOE.Utils
     /// <summary>
     /// A task that reports its progress (a progress line, a compose window sending its message).
     /// </summary>
-    public interface IProgressNotification
+    public interface IProgressNotification : IProgressProvider
     {
         long Minimum { get; set; }
         long Maximum { get; set; }

@@ -62,7 +62,7 @@ namespace MyOE.Data.Archiving
                 {
                     // Folders whose read and unread actions are both Nothing get no subtask and
                     // add nothing to the totals.
-                    if (ar.ActionForReadItems != ArchivingAction.Nothing || ar.ActionForUnreadItems != ArchivingAction.Nothing)
+                    if (ar.ActionForReadItems != ArchivingAction.None || ar.ActionForUnreadItems != ArchivingAction.None)
                     {
                         IProgressNotification npCurrent = np.CreateSubTask(e.Caption);
                         ArchivingInformation information = new ArchivingInformation(npCurrent);

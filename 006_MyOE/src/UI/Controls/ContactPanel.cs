@@ -29,10 +29,10 @@ namespace MyOE.UI.Controls
 
             CompositeRepository compo = new CompositeRepository(new Repository[]{GlobalRepositories.ContactCategories, GlobalRepositories.ContactGroups});
             compo.AddView(this.contactGroups);
-            compo.Items[0].LinkCaption = "Edit...";
-            compo.Items[0].OnLinkClick += new EventHandler(this.EditCategoriesToolStripMenuItemClick);
-            compo.Items[1].LinkCaption = "Add...";
-            compo.Items[1].OnLinkClick += new EventHandler(this.createGroupToolStripMenuItem_Click);
+            ((ItemsGroupItem)compo.Items[0]).LinkCaption = "Edit...";
+            ((ItemsGroupItem)compo.Items[0]).OnLinkClick += new EventHandler(this.EditCategoriesToolStripMenuItemClick);
+            ((ItemsGroupItem)compo.Items[1]).LinkCaption = "Add...";
+            ((ItemsGroupItem)compo.Items[1]).OnLinkClick += new EventHandler(this.createGroupToolStripMenuItem_Click);
 
             MemoryContactGroupItem all = new MemoryContactGroupItem(new Hashtable(), compo);
             all.Label = "All";
