@@ -40,7 +40,7 @@ namespace MyOE.Data.Folders
 
 		public string Icon { get { return Param["icon"]; } set { Param["icon"] = value; } }
 		public bool DisplaySpam { get { return Param["displayspam"] == "1"; } set { Param["displayspam"] = value ? "1" : "0"; } }
-		public bool Archivable { get { return Param["archivable"] == "1"; } set { Param["archivable"] = value ? "1" : "0"; } }
+		public MyOE.Data.Archiving.IArchivable Archivable { get { return CreateRepository() as MyOE.Data.Archiving.IArchivable; } }
 		public DisplayMode ItemsDisplayMode { get { return (DisplayMode)ParamInt("displaymode"); } set { Param["displaymode"] = ((int)value).ToString(); } }
 		public GroupingType ItemsGroupingType { get { return (GroupingType)ParamInt("groupingtype"); } set { Param["groupingtype"] = ((int)value).ToString(); } }
 		public SortOrder ItemsSortOrder { get { return (SortOrder)ParamInt("sortorder"); } set { Param["sortorder"] = ((int)value).ToString(); } }

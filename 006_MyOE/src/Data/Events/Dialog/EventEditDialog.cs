@@ -177,7 +177,7 @@ namespace MyOE.Data.Events.Dialog
                 CurrentItem.WholeDayEvent = this.chkAllDayEvent.Checked;
                 CurrentItem.Source = calendarListComboBox.SelectedItem as EventsSourceItem;
 				CurrentItem.Location = txtLocation.Text;
-				CurrentItem.Transparency = chkShowAsAvailable.Checked ? Events.EventItem.EventTransparency.Tentative : Events.EventItem.EventTransparency.None;
+				CurrentItem.Transparency = chkShowAsAvailable.Checked ? EventItem.EventTransparency.Tentative : EventItem.EventTransparency.None;
 				
 				// Only an item that already has an ID is written to the database here.
 				if (CurrentItem.ID != null)
@@ -195,7 +195,7 @@ namespace MyOE.Data.Events.Dialog
 				this.BeginDate = CurrentItem.BeginDate;
 				this.chkAllDayEvent.Checked = CurrentItem.WholeDayEvent;
 				this.txtLocation.Text = CurrentItem.Location;
-				chkShowAsAvailable.Checked = (CurrentItem.Transparency == Events.EventItem.EventTransparency.Tentative);
+				chkShowAsAvailable.Checked = (CurrentItem.Transparency == EventItem.EventTransparency.Tentative);
 
 				// Reverses the exclusive end used when saving, so the picker shows the last day of
 				// the event.
