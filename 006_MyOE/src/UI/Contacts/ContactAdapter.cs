@@ -115,6 +115,7 @@ namespace MyOE.UI.Contacts
                     ogContact.Firstname = contact.Firstname;
                 if (ogContact.ContactImage == null && contact.ContactImage != null)
                     ogContact.ContactImage = contact.ContactImage;
+                ogContact.Commit();
                 // Merged contacts are deleted from the database and their owner, but not from
                 // GlobalRepositories.Contacts, unlike DeleteContacts.
                 contact.Owner.DeleteItemFromDB(contact);

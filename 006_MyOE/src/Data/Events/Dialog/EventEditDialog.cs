@@ -40,7 +40,7 @@ namespace MyOE.Data.Events.Dialog
 			//
 			InitializeComponent();
 
-			MyOE.Data.Events.EventsSourceRepository rep = new MyOE.Data.Events.EventsSourceRepository();
+			MyOE.Data.Events.EventsSourceRepository rep = GlobalRepositories.EventsSource;
 			rep.CreateListFromDB();
 
 			foreach (MyOE.Data.Events.EventsSourceItem item in rep)
