@@ -1,4 +1,4 @@
-using Lucene.Net.Analysis.Standard;
+using Lucene.Net.Analysis.Fr;
 using Lucene.Net.QueryParsers;
 using Lucene.Net.Search;
 using MyOE.UI.Controls;
@@ -25,7 +25,7 @@ namespace MyOE.Data.Messages
 				Searcher searcher = IndexingService.Instance.CreateSearcher();
 				try
 				{
-					Hits hits = searcher.Search(QueryParser.Parse(_expression, "content", new StandardAnalyzer()));
+					Hits hits = searcher.Search(QueryParser.Parse(_expression, "content", new FrenchAnalyzer()));
 					for (int i = 0; i < hits.Length(); i++)
 					{
 						IItem msg = CreateItemFromField("id", hits.Doc(i).Get("id"));
