@@ -66,7 +66,7 @@ namespace MyOE.UI.Popup
 
                 // Show command 4 shows the window without activating it, so focus stays where it
                 // was.
-                PopupMessage.ShowWindow(req.Handle, 4);
+                if (Type.GetType("Mono.Runtime") == null) PopupMessage.ShowWindow(req.Handle, 4); else req.Show();
             }
         }
 
