@@ -31,7 +31,7 @@ namespace MarkMessageAsSpam
 			// spam is marked read, so unflagged messages keep their state.
 			if(message.IsSpam)
 			{
-				message.MessageState = ItemMessageState.OpenAndRead;
+				message.MessageState = ItemMessageState.Read;
 			}
 		}
 	}
