@@ -56,6 +56,7 @@ namespace MyOE.UI.Popup
             this.HtmlControl.TabIndex = 4;
 
             this.HtmlControl.GetImageFromUrl += new QuickHtml.QuickHtmlControl.GetImageFromUrlInvoker(this.HtmlControl_GetImageFromUrl);
+            this.HtmlControl.LinkClicked += delegate { OnLinkClicked(null); };
             // 
             // bandPanel
             // 
