@@ -118,7 +118,12 @@ namespace MyOE.UI
             _picker.SelectionBegin = DateTime.Today;
             _picker.SelectionChange += delegate { ShowCalendar(_calendar ?? _schedule); };
 
-            _items.SelectionChanged += delegate { _preview.Message = _items.Selection.Count == 1 ? _items.Selection[0] as IPreviewItem : null; };
+            _items.SelectionChanged += delegate
+            {
+                // The list leaves out the body (a feed item's content): the preview loads it.
+                RepositoryItem item = _items.Selection.Count == 1 ? _items.Selection[0] as RepositoryItem : null;
+                _preview.Message = item == null ? null : item.GetFullItem() as IPreviewItem;
+            };
             _items.ItemDoubleLeftClick += delegate { GuiInterface.FireViewMessage(_items.Selection.Clone()); };
             _items.KeyDown += delegate(object sender, KeyEventArgs e) { if (e.KeyCode == Keys.Delete) OnDelete(sender, e); };
             ContextMenuStrip itemMenu = new ContextMenuStrip();
