@@ -138,12 +138,17 @@ namespace MyOE.Tests
 			IndexingService.CreateIndexWriter(true).Close();
 			Assert.True(IndexingService.Instance.IndexSingleItem(msg));
 
-			Repository found = IndexingService.Instance.SearchItem("zeppelin").CreateRepository();
-			found.CreateListFromDB();
-			Assert.Equal(new[] { msg.ID }, found.GetFlatList().Select(i => i.ID));
-			Repository none = IndexingService.Instance.SearchItem("submarine").CreateRepository();
-			none.CreateListFromDB();
-			Assert.Empty(none.GetFlatList());
+			Assert.Equal(new[] { msg.ID }, Shown("zeppelin"));
+			Assert.Empty(Shown("submarine"));
+		}
+
+		/// <summary>The IDs the main window draws for a search (MainWindow.SelectFolderItem).</summary>
+		static string[] Shown(string expression)
+		{
+			Repository found = IndexingService.Instance.SearchItem(expression).CreateRepository();
+			found.CurrentListCtrl = new MyOE.UI.Controls.ListCtrl();
+			found.AddView(found.CurrentListCtrl);
+			return found.GetFlatList().Where(i => ((MyOE.UI.Controls.Item)i).Visible).Select(i => i.ID).ToArray();
 		}
 
 		[Fact]

@@ -100,6 +100,7 @@ namespace MyOE.UI
             _toolBar.Items.Add(new ToolStripSeparator());
             _toolBar.Items.Add(_search);
             _search.ToolTipText = "Search (Enter)";
+            _search.Control.MinimumSize = new Size(150, 0); // Mono lays an empty tool strip text box out 0 wide
             _search.KeyDown += delegate(object sender, KeyEventArgs e)
             {
                 if (e.KeyCode == Keys.Enter && _search.Text != "")

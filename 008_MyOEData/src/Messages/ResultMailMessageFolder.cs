@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using Lucene.Net.Analysis.Fr;
 using Lucene.Net.QueryParsers;
 using Lucene.Net.Search;
@@ -11,6 +12,7 @@ namespace MyOE.Data.Messages
 	public class ResultMailMessageFolder : MailMessageRepository
 	{
 		string _expression;
+		HashSet<string> _found = new HashSet<string>();
 
 		public ResultMailMessageFolder(string expression) : base("")
 		{
@@ -30,7 +32,10 @@ namespace MyOE.Data.Messages
 					{
 						IItem msg = CreateItemFromField("id", hits.Doc(i).Get("id"));
 						if (msg != null)
+						{
 							list.Add(msg);
+							_found.Add(msg.ID);
+						}
 					}
 				}
 				finally
@@ -41,6 +46,14 @@ namespace MyOE.Data.Messages
 			Items = new ItemList();
 			SortList(PurifyItems(list, typeof(MessageItem)));
 			Invalidate();
+		}
+
+		/// <summary>
+		/// The messages found (a message is drawn only while its list's repository contains it).
+		/// </summary>
+		public override bool Contains(IItem item)
+		{
+			return item is MessageItem && _found.Contains(item.ID);
 		}
 	}
 }
