@@ -248,6 +248,7 @@ namespace MyOE.UI
                     _panel = panel;
                     panel.Control.Dock = DockStyle.Fill;
                     panel.LeftPanel.Dock = DockStyle.Bottom;
+                    panel.LeftPanel.Height = _split.Panel1.Height / 3;
                     _split.Panel1.Controls.Add(panel.LeftPanel);
                     panel.LeftPanel.Visible = true;
                     ToolStripManager.Merge(panel.MainMenu, _menu);

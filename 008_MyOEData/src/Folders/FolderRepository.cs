@@ -143,6 +143,16 @@ namespace MyOE.Data.Folders
 			Invalidate();
 		}
 
+		/// <summary>
+		/// The tree: each folder's caption, sub-folders indented.
+		/// </summary>
+		public override List<Column> GetColumns(ListCtrl ctrl)
+		{
+			Column column = new FullColumn("caption", "Folders", "", 100);
+			column.Indent = 1;
+			return new List<Column>(new Column[] { column });
+		}
+
 		public void UpdateDisplayName()
 		{
 			foreach (FolderItem f in GetFlatList())
