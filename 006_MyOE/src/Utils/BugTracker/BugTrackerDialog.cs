@@ -15,7 +15,7 @@ namespace MyOE.Utils.BugTracker
 		public BugTrackerDialog(BugTracker bugTracker)
 		{
 			_bugTracker = bugTracker;
-			DialogLayout.Setup(this, bugTracker.Title, 520, 340);
+			DialogLayout.Setup(this, bugTracker.Title, 520, 305);
 			int y = 10;
 			DialogLayout.Row(this, "Your address", from, ref y);
 			DialogLayout.Row(this, "What happened", description, ref y);
