@@ -81,7 +81,7 @@ namespace MshtmlStandIn
         public string innerHTML
         {
             get { return _node.InnerHtml; }
-            set { _node.InnerHtml = value; _owner.OnChanged(); }
+            set { _node.InnerHtml = value ?? ""; _owner.OnChanged(); }
         }
 
         public string outerHTML

@@ -12,7 +12,8 @@ namespace MyOE.Tests
     /// <summary>
     /// Plays a scripted line dialogue with one client on 127.0.0.1 (ephemeral port): an entry
     /// "> x" is a line the client must send, any other entry is sent with CRLF. A server entry
-    /// right after another goes out a moment later, so the client reads them apart.
+    /// right after another goes out a moment later, so the client reads them apart. An entry "> ."
+    /// takes every line up to a lone "." (an SMTP DATA body) into Data.
     /// </summary>
     sealed class LoopbackServer
     {
@@ -20,6 +21,7 @@ namespace MyOE.Tests
         readonly List<string> _received = new List<string>();
         readonly string[] _script;
         readonly Thread _thread;
+        public readonly StringBuilder Data = new StringBuilder();
 
         public LoopbackServer(params string[] script)
         {
@@ -40,7 +42,9 @@ namespace MyOE.Tests
                 bool sent = false;
                 foreach (string entry in _script)
                 {
-                    if (entry.StartsWith("> "))
+                    if (entry == "> .")
+                        for (string l; (l = reader.ReadLine()) != "."; ) Data.AppendLine(l);
+                    else if (entry.StartsWith("> "))
                         _received.Add(reader.ReadLine());
                     else
                     {
@@ -58,7 +62,7 @@ namespace MyOE.Tests
         public void Verify()
         {
             Assert.True(_thread.Join(10000));
-            Assert.Equal(_script.Where(e => e.StartsWith("> ")).Select(e => e.Substring(2)), _received);
+            Assert.Equal(_script.Where(e => e.StartsWith("> ") && e != "> .").Select(e => e.Substring(2)), _received);
         }
     }
 }

@@ -11,10 +11,9 @@ namespace MyOE.Data.Messages
 		Read = 1, READ = 1,
 		MailNormal = 2,
 		MailPresent = 3,
-		Pending = 4, Outbox = 4, Scheduled = 4,
-		Draft = 5, Reply = 5,
-		ReplyWritten = 6,
-		ForwardWritten = 7
+		// A reply or forward is "written" once queued for sending (ComposeMessageDialog links it then).
+		Pending = 4, Outbox = 4, Scheduled = 4, ReplyWritten = 4, ForwardWritten = 4,
+		Draft = 5, Reply = 5
 	}
 
 	/// <summary>

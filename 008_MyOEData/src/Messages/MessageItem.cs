@@ -293,6 +293,7 @@ namespace MyOE.Data.Messages
 				Properties["itemgroup"] = Group;
 				Properties["info_read"] = "0";
 				Properties["folder"] = "0";
+				Properties["category"] = "0";
 				MessageContentType = ItemMessageContentType.Normal;
 			}
 			

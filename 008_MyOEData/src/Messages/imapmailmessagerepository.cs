@@ -183,6 +183,7 @@ namespace MyOE.Data.Messages
                     msg.Group = Group;
 
                     msg.IsImapMessage = true;
+                    msg.IsSpam = false;
                     AsyncAdd(msg);
                 }
                 notification.CurrentValue += 1;

@@ -1754,6 +1754,7 @@ namespace MyOE.Data.Messages.Dialog
                     // With this flag set, OnClosing still offers the keep-or-discard prompt for a
                     // message this dialog created, whatever ID it has after being stored.
                     _messageIsNew = true;
+                    CurrentMessage.Properties["folder"] = CurrentMessage.Properties["category"] = CurrentMessage.Properties["isspam"] = "0";
                     replyQueue.Add(CurrentMessage);
                     global::GlobalRepositories.Folders.AddItemToFolderCount(CurrentMessage,true);
                 }
@@ -1767,6 +1768,7 @@ namespace MyOE.Data.Messages.Dialog
                 {
                     CurrentMessage.OriginalMessage.AddReply(CurrentMessage.ID);
                     CurrentMessage.AddReply(CurrentMessage.OriginalMessage.ID);
+                    CurrentMessage.OriginalMessage.Commit();
                 }
             }
         }
