@@ -278,6 +278,7 @@ namespace MyOE.UI
                 _panel = null;
             }
             _calendar = view as Calendar.ICalendarView;
+            _items.DeselectAllItems();
             _split.Panel2.Controls.Clear();
             _split.Panel2.Controls.Add(view ?? _mail);
         }
