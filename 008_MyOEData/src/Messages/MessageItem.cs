@@ -294,6 +294,7 @@ namespace MyOE.Data.Messages
 				Properties["info_read"] = "0";
 				Properties["folder"] = "0";
 				Properties["category"] = "0";
+				Properties["isspam"] = "0";
 				MessageContentType = ItemMessageContentType.Normal;
 			}
 			
