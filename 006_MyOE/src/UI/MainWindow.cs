@@ -254,6 +254,7 @@ namespace MyOE.UI
                     _panel = panel;
                     panel.Control.Dock = DockStyle.Fill;
                     panel.LeftPanel.Dock = DockStyle.Bottom;
+                    panel.LeftPanel.Height = _split.Panel1.Height / 3;
                     _split.Panel1.Controls.Add(panel.LeftPanel);
                     panel.LeftPanel.Visible = true;
                     ToolStripManager.Merge(panel.MainMenu, _menu);
@@ -283,6 +284,7 @@ namespace MyOE.UI
                 _panel = null;
             }
             _calendar = view as Calendar.ICalendarView;
+            _items.DeselectAllItems();
             _split.Panel2.Controls.Clear();
             _split.Panel2.Controls.Add(view ?? _mail);
         }
