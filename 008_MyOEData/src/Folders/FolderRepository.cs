@@ -38,17 +38,6 @@ namespace MyOE.Data.Folders
 			}
 		}
 
-		/// <summary>
-		/// One column: the caption, indented by depth (the folder tree).
-		/// </summary>
-		public override List<Column> GetColumns(ListCtrl ctrl)
-		{
-			List<Column> cols = new List<Column>();
-			cols.Add(new FullColumn("caption", "Folder", "Folder", 200));
-			cols[0].Indent = 1;
-			return cols;
-		}
-
 		FolderItem FindByClass(Type t)
 		{
 			foreach (FolderItem f in GetFlatList())
