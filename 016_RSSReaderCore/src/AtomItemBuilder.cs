@@ -15,7 +15,7 @@ namespace RSSReader.Core
 				// the element's empty text.
 				case "link":
 					XmlAttribute attr = node.Attributes["rel"];
-					if (attr != null && attr.Value == "alternate")
+					if (attr == null || attr.Value == "alternate")
 					{
 						attr = node.Attributes["href"];
 						if (attr != null)

@@ -42,7 +42,7 @@ namespace MyOE.Tests
         public void AtomFeedGivesEntries()
         {
             Feed feed = Read(@"<feed xmlns=""http://www.w3.org/2005/Atom""><title>Blog</title><link rel=""alternate"" href=""http://b/""/>
-<entry><title>Post</title><link rel=""alternate"" href=""http://b/p""/><updated>2003-12-13T18:30:02Z</updated><summary>s</summary></entry>
+<entry><title>Post</title><link href=""http://b/p""/><updated>2003-12-13T18:30:02Z</updated><summary>s</summary></entry>
 </feed>");
             Assert.Equal("Blog", feed.Title);
             Assert.Equal("http://b/", feed.Link);
