@@ -100,6 +100,7 @@ namespace MyOE.UI
             _toolBar.Items.Add(new ToolStripSeparator());
             _toolBar.Items.Add(_search);
             _search.ToolTipText = "Search (Enter)";
+            _search.Control.MinimumSize = new Size(150, 0); // Mono lays an empty tool strip text box out 0 wide
             _search.KeyDown += delegate(object sender, KeyEventArgs e)
             {
                 if (e.KeyCode == Keys.Enter && _search.Text != "")
@@ -118,7 +119,12 @@ namespace MyOE.UI
             _picker.SelectionBegin = DateTime.Today;
             _picker.SelectionChange += delegate { ShowCalendar(_calendar ?? _schedule); };
 
-            _items.SelectionChanged += delegate { _preview.Message = _items.Selection.Count == 1 ? _items.Selection[0] as IPreviewItem : null; };
+            _items.SelectionChanged += delegate
+            {
+                // The list leaves out the body (a feed item's content): the preview loads it.
+                RepositoryItem item = _items.Selection.Count == 1 ? _items.Selection[0] as RepositoryItem : null;
+                _preview.Message = item == null ? null : item.GetFullItem() as IPreviewItem;
+            };
             _items.ItemDoubleLeftClick += delegate { GuiInterface.FireViewMessage(_items.Selection.Clone()); };
             _items.KeyDown += delegate(object sender, KeyEventArgs e) { if (e.KeyCode == Keys.Delete) OnDelete(sender, e); };
             ContextMenuStrip itemMenu = new ContextMenuStrip();
@@ -248,6 +254,7 @@ namespace MyOE.UI
                     _panel = panel;
                     panel.Control.Dock = DockStyle.Fill;
                     panel.LeftPanel.Dock = DockStyle.Bottom;
+                    panel.LeftPanel.Height = _split.Panel1.Height / 3;
                     _split.Panel1.Controls.Add(panel.LeftPanel);
                     panel.LeftPanel.Visible = true;
                     ToolStripManager.Merge(panel.MainMenu, _menu);
@@ -277,6 +284,7 @@ namespace MyOE.UI
                 _panel = null;
             }
             _calendar = view as Calendar.ICalendarView;
+            _items.DeselectAllItems();
             _split.Panel2.Controls.Clear();
             _split.Panel2.Controls.Add(view ?? _mail);
         }
