@@ -9,7 +9,7 @@ namespace MyOE.Tests
         [Fact]
         public void QuickEventTextGivesItsTimeRangeAndDescription()
         {
-            EventInfo info = EventParser.GetEventInfo("lunch tomorow 12:30 to 13:30");
+            EventInfo info = EventParser.GetEventInfo("lunch tomorrow 12:30 to 13:30");
             DateTime tomorrow = DateTime.Today.AddDays(1);
             Assert.Equal(tomorrow.AddHours(12).AddMinutes(30), info.StartDate);
             Assert.Equal(tomorrow.AddHours(13).AddMinutes(30), info.EndDate);

@@ -288,7 +288,7 @@ namespace MyOE.Data.Events
         }
 
         static string[] _todayString = new string[] { "today", "aujourd'hui" };
-        static string[] _tomorowString = new string[] { "tomorow", "demain" };
+        static string[] _tomorowString = new string[] { "tomorow", "tomorrow", "demain" };
         static string[] _toString = new string[] { "to", "for", "until", "à" };
         static string[] _atString = new string[] { "at", "@", "de", "à" };
         static string[] _dayOfWeek = new string[] { "monday", "tuesday", "wednesday", "thursday", "friday", "saturday", "sunday",
