@@ -257,6 +257,9 @@ namespace MyOE.UI
                     panel.LeftPanel.Height = _split.Panel1.Height / 3;
                     _split.Panel1.Controls.Add(panel.LeftPanel);
                     panel.LeftPanel.Visible = true;
+                    foreach (ToolStripItem t in panel.ToolBar.Items)
+                        if (t is ToolStripTextBox)
+                            ((ToolStripTextBox)t).Control.MinimumSize = new Size(150, 0); // as _search
                     ToolStripManager.Merge(panel.MainMenu, _menu);
                     ToolStripManager.Merge(panel.ToolBar, _toolBar);
                     panel.SetCurrentFolder(folder);
