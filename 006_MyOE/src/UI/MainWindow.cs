@@ -124,6 +124,8 @@ namespace MyOE.UI
                 // The list leaves out the body (a feed item's content): the preview loads it.
                 RepositoryItem item = _items.Selection.Count == 1 ? _items.Selection[0] as RepositoryItem : null;
                 _preview.Message = item == null ? null : item.GetFullItem() as IPreviewItem;
+                // Mend: nothing set a previewed feed item's read state, so it stayed bold.
+                if (item is RSSItem && !((RSSItem)item).Read) { ((RSSItem)item).Read = true; item.Commit(); item.Invalidate(); }
             };
             _items.ItemDoubleLeftClick += delegate { GuiInterface.FireViewMessage(_items.Selection.Clone()); };
             _items.KeyDown += delegate(object sender, KeyEventArgs e) { if (e.KeyCode == Keys.Delete) OnDelete(sender, e); };
@@ -155,6 +157,9 @@ namespace MyOE.UI
             GuiInterface.OnItemCategoryChange += Global.EventHost.FireMessageItemCategoryChange;
             GuiInterface.OnItemFolderChange += Global.EventHost.FireMessageItemFolderChange;
 
+            // Mend: a sync fills its own repositories; the shown list or calendar reloads at its end
+            // (it stayed stale until the folder was reselected).
+            Global.EventHost.EndSynchronizationEvent += delegate { BeginInvoke(new MethodInvoker(delegate { if (_calendar != null) LoadCalendar(); else if (_panel == null) SelectFolderItem(SelectedFolder); })); return true; };
             ProgressManager.Init();
             SelectFolderItem(GlobalRepositories.Folders.GetInbox() as FolderItem);
         }
