@@ -39,6 +39,7 @@ namespace MyOE.UI
         IMyOEPanel[] _panels;
         IMyOEPanel _panel;
         Repository _repository;
+        EventRepository _events;
 
         public MainWindow()
         {
@@ -150,6 +151,10 @@ namespace MyOE.UI
             _schedule.EditContextMenu = _month.EditContextMenu = edit;
             _schedule.DoubleClick += OnOpenEvent;
             _month.DoubleClick += OnOpenEvent;
+            // Mend: a move or resize marks the event dirty in the shown repository, which nothing committed.
+            MouseEventHandler commit = delegate { if (_events != null) _events.Commit(); };
+            _schedule.MouseUp += commit;
+            _month.MouseUp += commit;
 
             // Message changes reach the plug-ins.
             GuiInterface.OnItemMarkedAsReadChange += Global.EventHost.FireMessageItemMarkedAsReadChange;
@@ -310,7 +315,7 @@ namespace MyOE.UI
             if (_calendar == null)
                 return;
             _calendar.Clear();
-            EventRepository events = new EventRepository();
+            EventRepository events = _events = new EventRepository();
             events.BeginDate = _calendar.StartDate;
             events.EndDate = _calendar.EndDate;
             events.CreateListFromDB();
