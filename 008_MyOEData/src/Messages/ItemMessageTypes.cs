@@ -22,10 +22,11 @@ namespace MyOE.Data.Messages
 	/// </summary>
 	public enum ItemMessageType
 	{
-		PARTIAL = 0,
+		// A header-only message is the one TextEditor offers to download (it tests ParentMessage).
+		PARTIAL = 0, ParentMessage = 0,
 		Normal = 1, NEW = 1, NEW_AND_ATTACHMENT = 1, FULL = 1,
 		DELETED = 2,
-		Draft, Reply, ReplyAll, ReplyToAll = ReplyAll, Replied, Forward, ForwardAsAttachment, Forwarded, Redirected, ParentMessage
+		Draft, Reply, ReplyAll, ReplyToAll = ReplyAll, Replied, Forward, ForwardAsAttachment, Forwarded, Redirected
 	}
 
 	public enum ItemMessageContentType
