@@ -31,7 +31,8 @@ namespace MyOE.Data.Messages
 
 	public enum ItemMessageContentType
 	{
-		Normal, Mail, PlainMail = Mail, RSS, HTML
+		// A received message is Normal and ProgressManager counts PlainMail as mail (not post): one value.
+		Normal, Mail = Normal, PlainMail = Mail, RSS, HTML
 	}
 
 	public enum MessageItemWarning
