@@ -405,8 +405,13 @@ namespace MyOE.UI
         void OnNewFolder(object sender, EventArgs e)
         {
             string name = Ask("Name of the new folder");
-            if (name != null)
-                GlobalRepositories.Folders.CreateNewChildFolderItem(SelectedFolder, typeof(MailMessageFolder).FullName, name, "");
+            if (name == null)
+                return;
+            // A mail folder's data is the number its messages carry in message.folder (MailMessageFolder
+            // parses it; filters move to it): the new folder's own id, as an IMAP folder's group is.
+            FolderItem f = (FolderItem)GlobalRepositories.Folders.CreateNewChildFolderItem(SelectedFolder, typeof(MailMessageFolder).FullName, name, "");
+            f.Data = f.ID;
+            f.Commit();
         }
 
         void OnFolderProperties(object sender, EventArgs e)
