@@ -1309,7 +1309,7 @@ namespace MyOE.Data.Messages.Dialog
                 foreach (var i in list)
                 {
                    
-                    ToolStripMenuItem svr = new ToolStripMenuItem((i as ServerItem).Caption);
+                    ToolStripMenuItem svr = new ToolStripMenuItem((i as MyOE.UI.Controls.Item).Caption);
                     ServerItem theserver = i as ServerItem;
                     svr.Click += delegate(object sender, EventArgs e)
                     {
