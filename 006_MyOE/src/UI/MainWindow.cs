@@ -100,6 +100,7 @@ namespace MyOE.UI
             _toolBar.Items.Add(new ToolStripSeparator());
             _toolBar.Items.Add(_search);
             _search.ToolTipText = "Search (Enter)";
+            _search.Control.MinimumSize = new Size(150, 0); // Mono lays an empty tool strip text box out 0 wide
             _search.KeyDown += delegate(object sender, KeyEventArgs e)
             {
                 if (e.KeyCode == Keys.Enter && _search.Text != "")
@@ -118,7 +119,12 @@ namespace MyOE.UI
             _picker.SelectionBegin = DateTime.Today;
             _picker.SelectionChange += delegate { ShowCalendar(_calendar ?? _schedule); };
 
-            _items.SelectionChanged += delegate { _preview.Message = _items.Selection.Count == 1 ? _items.Selection[0] as IPreviewItem : null; };
+            _items.SelectionChanged += delegate
+            {
+                // The list leaves out the body (a feed item's content): the preview loads it.
+                RepositoryItem item = _items.Selection.Count == 1 ? _items.Selection[0] as RepositoryItem : null;
+                _preview.Message = item == null ? null : item.GetFullItem() as IPreviewItem;
+            };
             _items.ItemDoubleLeftClick += delegate { GuiInterface.FireViewMessage(_items.Selection.Clone()); };
             _items.KeyDown += delegate(object sender, KeyEventArgs e) { if (e.KeyCode == Keys.Delete) OnDelete(sender, e); };
             ContextMenuStrip itemMenu = new ContextMenuStrip();
@@ -251,6 +257,9 @@ namespace MyOE.UI
                     panel.LeftPanel.Height = _split.Panel1.Height / 3;
                     _split.Panel1.Controls.Add(panel.LeftPanel);
                     panel.LeftPanel.Visible = true;
+                    foreach (ToolStripItem t in panel.ToolBar.Items)
+                        if (t is ToolStripTextBox)
+                            ((ToolStripTextBox)t).Control.MinimumSize = new Size(150, 0); // as _search
                     ToolStripManager.Merge(panel.MainMenu, _menu);
                     ToolStripManager.Merge(panel.ToolBar, _toolBar);
                     panel.SetCurrentFolder(folder);
