@@ -156,6 +156,8 @@ namespace MyOE.UI
             GuiInterface.OnItemFolderChange += Global.EventHost.FireMessageItemFolderChange;
 
             ProgressManager.Init();
+            // The list shown takes the messages a sync stored into it (or a filter moved into it).
+            Global.EventHost.EndSynchronizationEvent += delegate { BeginInvoke((MethodInvoker)delegate { if (_repository != null) _repository.CreateListFromDB(); }); return true; };
             SelectFolderItem(GlobalRepositories.Folders.GetInbox() as FolderItem);
         }
 
