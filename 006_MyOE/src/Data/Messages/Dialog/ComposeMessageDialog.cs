@@ -1968,7 +1968,6 @@ namespace MyOE.Data.Messages.Dialog
                     // An empty stored value is treated as never saved, and the current visibility
                     // is recorded. A shown field that already has text stays shown. Otherwise the
                     // saved "1"/"0" value decides.
-                    // Mend: an unknown parameter is null, not "", so on first use To/Subject/CC were hidden.
                     if (String.IsNullOrEmpty(Global.Parameter["showfieldcompose." + field.Caption]))
                     {
                         Global.Parameter["showfieldcompose." + field.Caption] = field.ShowField ? "1" : "0";
