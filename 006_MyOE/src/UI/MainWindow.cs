@@ -166,6 +166,8 @@ namespace MyOE.UI
             // (it stayed stale until the folder was reselected).
             Global.EventHost.EndSynchronizationEvent += delegate { BeginInvoke(new MethodInvoker(delegate { if (_calendar != null) LoadCalendar(); else if (_panel == null) SelectFolderItem(SelectedFolder); })); return true; };
             ProgressManager.Init();
+            // The list shown takes the messages a sync stored into it (or a filter moved into it).
+            Global.EventHost.EndSynchronizationEvent += delegate { BeginInvoke((MethodInvoker)delegate { if (_repository != null) _repository.CreateListFromDB(); }); return true; };
             SelectFolderItem(GlobalRepositories.Folders.GetInbox() as FolderItem);
         }
 
@@ -424,8 +426,13 @@ namespace MyOE.UI
         void OnNewFolder(object sender, EventArgs e)
         {
             string name = Ask("Name of the new folder");
-            if (name != null)
-                GlobalRepositories.Folders.CreateNewChildFolderItem(SelectedFolder, typeof(MailMessageFolder).FullName, name, "");
+            if (name == null)
+                return;
+            // A mail folder's data is the number its messages carry in message.folder (MailMessageFolder
+            // parses it; filters move to it): the new folder's own id, as an IMAP folder's group is.
+            FolderItem f = (FolderItem)GlobalRepositories.Folders.CreateNewChildFolderItem(SelectedFolder, typeof(MailMessageFolder).FullName, name, "");
+            f.Data = f.ID;
+            f.Commit();
         }
 
         void OnFolderProperties(object sender, EventArgs e)

@@ -1309,7 +1309,7 @@ namespace MyOE.Data.Messages.Dialog
                 foreach (var i in list)
                 {
                    
-                    ToolStripMenuItem svr = new ToolStripMenuItem((i as ServerItem).Caption);
+                    ToolStripMenuItem svr = new ToolStripMenuItem((i as MyOE.UI.Controls.Item).Caption);
                     ServerItem theserver = i as ServerItem;
                     svr.Click += delegate(object sender, EventArgs e)
                     {
@@ -1968,7 +1968,7 @@ namespace MyOE.Data.Messages.Dialog
                     // An empty stored value is treated as never saved, and the current visibility
                     // is recorded. A shown field that already has text stays shown. Otherwise the
                     // saved "1"/"0" value decides.
-                    if (Global.Parameter["showfieldcompose." + field.Caption] == "")
+                    if (String.IsNullOrEmpty(Global.Parameter["showfieldcompose." + field.Caption]))
                     {
                         Global.Parameter["showfieldcompose." + field.Caption] = field.ShowField ? "1" : "0";
                     }
