@@ -10,7 +10,7 @@ using Xunit;
 namespace MyOE.Tests
 {
 	[Collection("Database")]
-	public class HandRunTests
+	public class CalendarRssHandRunTests
 	{
 		static T Only<T>(Repository r)
 		{

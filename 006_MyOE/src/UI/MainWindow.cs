@@ -162,12 +162,9 @@ namespace MyOE.UI
             GuiInterface.OnItemCategoryChange += Global.EventHost.FireMessageItemCategoryChange;
             GuiInterface.OnItemFolderChange += Global.EventHost.FireMessageItemFolderChange;
 
-            // Mend: a sync fills its own repositories; the shown list or calendar reloads at its end
-            // (it stayed stale until the folder was reselected).
-            Global.EventHost.EndSynchronizationEvent += delegate { BeginInvoke(new MethodInvoker(delegate { if (_calendar != null) LoadCalendar(); else if (_panel == null) SelectFolderItem(SelectedFolder); })); return true; };
             ProgressManager.Init();
-            // The list shown takes the messages a sync stored into it (or a filter moved into it).
-            Global.EventHost.EndSynchronizationEvent += delegate { BeginInvoke((MethodInvoker)delegate { if (_repository != null) _repository.CreateListFromDB(); }); return true; };
+            // The list shown takes the messages (and feed items) a sync stored into it (or a filter moved into it); the calendar shown, a source's events.
+            Global.EventHost.EndSynchronizationEvent += delegate { BeginInvoke((MethodInvoker)delegate { if (_repository != null) _repository.CreateListFromDB(); LoadCalendar(); }); return true; };
             SelectFolderItem(GlobalRepositories.Folders.GetInbox() as FolderItem);
         }
 
