@@ -401,7 +401,7 @@ namespace MyOE.Adapter
             MessageItem message = new MessageItem(new Hashtable(), rep);
             // The whole file is read as text and parsed as raw message source before it is stored.
             message.RecreateMailMessageFromSource(strSource);
-            MyOE.Data.Filters.FilterManager.ApplySpamFilter(rep, message); // mend: only a sync flagged an invitation (isevent), so an imported one had no accept link
+            MyOE.Data.Filters.FilterManager.ApplySpamFilter(rep, message);
             rep.Add(message);
         }
     }

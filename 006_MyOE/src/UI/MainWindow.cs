@@ -125,7 +125,7 @@ namespace MyOE.UI
                 // The list leaves out the body (a feed item's content): the preview loads it.
                 RepositoryItem item = _items.Selection.Count == 1 ? _items.Selection[0] as RepositoryItem : null;
                 _preview.Message = item == null ? null : item.GetFullItem() as IPreviewItem;
-                // Mend: nothing set a previewed feed item's read state, so it stayed bold.
+                // A previewed feed item counts as read.
                 if (item is RSSItem && !((RSSItem)item).Read) { ((RSSItem)item).Read = true; item.Commit(); item.Invalidate(); }
             };
             _items.ItemDoubleLeftClick += delegate { GuiInterface.FireViewMessage(_items.Selection.Clone()); };
@@ -151,7 +151,7 @@ namespace MyOE.UI
             _schedule.EditContextMenu = _month.EditContextMenu = edit;
             _schedule.DoubleClick += OnOpenEvent;
             _month.DoubleClick += OnOpenEvent;
-            // Mend: a move or resize marks the event dirty in the shown repository, which nothing committed.
+            // A move or resize marks the event dirty in the shown repository: store it when the mouse is let go.
             MouseEventHandler commit = delegate { if (_events != null) _events.Commit(); };
             _schedule.MouseUp += commit;
             _month.MouseUp += commit;

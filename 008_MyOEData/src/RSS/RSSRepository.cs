@@ -106,7 +106,7 @@ namespace MyOE.Data.RSS{
 			StringBuilder builder = new StringBuilder();
 			builder.Append("UPDATE rss SET  readstatus=" + item.Properties["readstatus"]);
 
-			if( item.Properties["category"] != null) // mend: a fetched item's category is null, which gave "category= where"
+			if( item.Properties["category"] != null)
 				builder.Append( ", category=" + item.Properties["category"]);
 
 			builder.Append(" where ID="+item.ID);
