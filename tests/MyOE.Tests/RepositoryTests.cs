@@ -40,5 +40,24 @@ namespace MyOE.Tests
 			Assert.True(trash.DeleteItemFromDB(listed));
 			Assert.Equal(0, trash.Count);
 		}
+
+		[Fact]
+		public void UnreadFolderCountsOnlyUnreadMessages()
+		{
+			DatabaseTests.NewDatabase();
+			MailMessageFolder inbox = (MailMessageFolder)GlobalRepositories.Folders.GetInbox().CreateRepository();
+			foreach (string subject in new string[] { "new", "seen" })
+			{
+				MessageItem msg = inbox.CreateFromString("From: a@b.org\r\nSubject: " + subject + "\r\n\r\nbody\r\n");
+				msg.IsSpam = false;
+				msg.Category = GlobalRepositories.Categories.DefaultCategory;
+				if (subject == "seen")
+					msg.MessageState = ItemMessageState.Read;
+				inbox.Add(msg);
+			}
+			FolderItem unread = (FolderItem)GlobalRepositories.Folders.FindFirstChildMatchingValue("class", typeof(UnreadMessageRepository).FullName);
+			unread.UpdateDisplayName();
+			Assert.Equal(1, unread.ItemCount);
+		}
 	}
 }

@@ -120,11 +120,10 @@ namespace MyOE.Data.Messages
     public class UnreadMessageRepository : DynamicMessageRepository
     {
         /// <summary>
-        /// The argument is ignored and Criteria is left empty, so QueryString becomes "where
-        /// isspam=0 and ()".
+        /// The argument is ignored: the folder lists the unread messages.
         /// </summary>
         public UnreadMessageRepository(string param)
-            : base("")
+            : base("info_read=0")
         {
             ItemsDisplayMode = DisplayMode.LoadOption2;
         }
