@@ -2,7 +2,6 @@ using System.Collections;
 using System.Linq;
 using System.Reflection;
 using MyOE.Data;
-using MyOE.Data.Identities;
 using MyOE.Data.Messages;
 using MyOE.Data.Messages.Controls;
 using MyOE.Data.Messages.Dialog;
@@ -19,9 +18,7 @@ namespace MyOE.Tests
 		public void NewMailShowsToAndSubjectOnFirstUse()
 		{
 			DatabaseTests.NewDatabase();
-			PosterIdentityItem me = new PosterIdentityItem(new Hashtable(), GlobalRepositories.Identities) { Name = "Bob", Mail = "bob@example.org" };
-			GlobalRepositories.Identities.Add(me);
-			GlobalRepositories.Identities.AddChild(me);
+			// First use: no identity exists yet.
 			MessageItem item = new MessageItem(new Hashtable(), new POPMailMessageRepository(""));
 			item.MessageType = ItemMessageType.Draft;
 			item.ID = "-1";

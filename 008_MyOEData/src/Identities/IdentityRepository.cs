@@ -26,7 +26,7 @@ namespace MyOE.Data.Identities
 		/// </summary>
 		public PosterIdentityItem DefaultIdentity {
 			get { 
-				if (Items == null)
+				if (Items == null || Items.Count == 0)
 					return null;
 				Item result = null;
 				foreach (PosterIdentityItem id in Items) {
@@ -39,7 +39,7 @@ namespace MyOE.Data.Identities
 					return result as PosterIdentityItem;
 
 				// With no stored match the first identity becomes the default and is persisted, so
-				// this getter writes to the parameter store; an empty list throws here.
+				// this getter writes to the parameter store.
 				GlobalRepositories.Parameter["defaultidentity"] = Items[0].ID;
 				return Items[0] as PosterIdentityItem;
 			}
