@@ -12,10 +12,11 @@ using Xunit;
 namespace MyOE.Tests
 {
 	/// <summary>
-	/// The database is one per process (DatabaseHelper, GlobalRepositories): tests that use it run one at a time.
+	/// The database is one per process (DatabaseHelper, GlobalRepositories): tests that use it run one at a time,
+	/// with the plug-ins loaded first.
 	/// </summary>
 	[CollectionDefinition("Database", DisableParallelization = true)]
-	public class DatabaseCollection { }
+	public class DatabaseCollection : ICollectionFixture<PluginsLoaded> { }
 
 	[Collection("Database")]
 	public class DatabaseTests

@@ -1,12 +1,30 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
 using MyOE.Data;
 using MyOE.Data.Filters;
 using MyOE.Data.Folders;
 using MyOE.Data.Messages;
 using MyOE.Plugins;
+using MyOE.UI;
 using Xunit;
 
 namespace MyOE.Tests
 {
+    /// <summary>The plug-in DLLs beside MyOE.exe, loaded before any main window exists, as Global.Main and PostInit load them.</summary>
+    public class PluginsLoaded
+    {
+        public PluginsLoaded()
+        {
+            IMyOEHost host = (IMyOEHost)Activator.CreateInstance(typeof(GlobalRepositories).Assembly.GetType("MyOEHost"));
+            PluginHelper.Init(host);
+            PluginManager.Init(host);
+            PluginManager.GUIInitPlugins();
+        }
+    }
+
     [Collection("Database")]
     public class PluginTests
     {
@@ -86,6 +104,40 @@ namespace MyOE.Tests
             finally
             {
                 GuiInterface.OnItemMarkedAsSpamChange -= bridge;
+            }
+        }
+
+        [Fact]
+        public void NotificationPluginShowsAPopupForNewMail()
+        {
+            DatabaseTests.NewDatabase();
+            GlobalRepositories.Parameter["notification.formail"] = "1";
+            using (MainWindow window = new MainWindow())
+            {
+                IntPtr handle = window.Handle;
+                MessageItem msg = NewMail((MailMessageFolder)GlobalRepositories.Folders.GetInbox().CreateRepository(), "Lunch on Friday");
+                // As ProgressManager tells the plug-ins of each message a sync stores.
+                Global.EventHost.FireAddNewMessageItemEvent(msg);
+                Form popup = Assert.Single(Application.OpenForms.Cast<Form>(), f => f.GetType().FullName == "MyOE.UI.Popup.PopupMessageForm");
+                string html = ((QuickHtml.QuickHtmlControl)popup.GetType().GetField("HtmlControl").GetValue(popup)).HtmlSource;
+                popup.Close();
+                Assert.Contains("Lunch on Friday", html);
+            }
+        }
+
+        [Fact]
+        public void TrayIconPluginShowsTheSyncTotalsInItsTooltip()
+        {
+            DatabaseTests.NewDatabase();
+            using (MainWindow window = new MainWindow())
+            {
+                IntPtr handle = window.Handle;
+                object tray = ((List<IGUIInitilization>)typeof(PluginManager).GetField("_guiPlugins", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null))
+                    .Single(p => p.GetType().FullName == "MyOE.UI.TrayIcon.TrayIconPlugin");
+                NotifyIcon icon = (NotifyIcon)tray.GetType().GetField("_notifyIcon", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(tray);
+                // As ProgressManager ends a sync round.
+                Global.EventHost.FireEndSynchronizationEvent(3, 0, 1);
+                Assert.Equal("Last synchronization: 3 mails (1 spams), 0 post", icon.Text);
             }
         }
     }

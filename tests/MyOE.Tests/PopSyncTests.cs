@@ -1,7 +1,11 @@
+using System;
 using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
 using MyOE.Data;
 using MyOE.Data.Messages;
 using MyOE.Data.Servers;
+using MyOE.UI;
 using MyOE.UI.Progress;
 using Xunit;
 
@@ -72,6 +76,27 @@ namespace MyOE.Tests
 			msg = Stored("uid-b");
 			Assert.Equal(ItemMessageType.FULL, msg.MessageType);
 			Assert.Contains("second", msg.Content);
+		}
+
+		[Fact]
+		public void AutomaticCheckFetchesFromAnAccountWhoseIntervalHasPassed()
+		{
+			ServerItem server = NewServer();
+			server.CheckServerEveryNthSeconds = 1;
+			LoopbackServer srv = Pop(server, "> RETR 1", "+OK\r\nSubject: one\r\n\r\nfirst\r\n.", "> RETR 2", "+OK\r\nSubject: two\r\n\r\nsecond\r\n.",
+				"> QUIT", "+OK bye");
+			GlobalRepositories.Parameter["syncmail"] = "1";
+			MethodInfo tick = typeof(Global).GetMethod("OnAutomaticAccountCheckingTimer", BindingFlags.Static | BindingFlags.NonPublic);
+			using (MainWindow window = new MainWindow())
+			{
+				IntPtr handle = window.Handle;
+				tick.Invoke(null, new object[] { null, EventArgs.Empty });
+				Assert.Equal(0, new MailMessageInboxFolder("0").Count);
+				tick.Invoke(null, new object[] { null, EventArgs.Empty });
+				for (DateTime end = DateTime.Now.AddSeconds(10); new MailMessageInboxFolder("0").Count < 2 && DateTime.Now < end; Application.DoEvents()) ;
+				srv.Verify();
+				Assert.Equal("two", Stored("uid-b").Subject);
+			}
 		}
 	}
 }
