@@ -126,7 +126,7 @@ namespace MyOE.Tests
 		/// The index folder is under HOME (Mono reads it once, at start: run the tests with a temporary HOME).
 		/// </summary>
 		[Fact]
-		public void IndexedMessageIsFoundByAWordOfItsBody()
+		public void IndexedMessageAndFeedItemAreFoundByAWordOfTheirText()
 		{
 			DatabaseTests.NewDatabase();
 			MailMessageFolder inbox = (MailMessageFolder)GlobalRepositories.Folders.GetInbox().CreateRepository();
@@ -137,18 +137,28 @@ namespace MyOE.Tests
 
 			IndexingService.CreateIndexWriter(true).Close();
 			Assert.True(IndexingService.Instance.IndexSingleItem(msg));
+			using (FeedServer srv = new FeedServer())
+			{
+				srv.Pages["feed"] = Rss(RssEntry("zeppelin", ""));
+				RSSRepository feed = (RSSRepository)((FolderItem)Adapter("AddRssFeed", null, srv.Url + "feed")).CreateRepository();
+				// As a sync does (ProgressManager, IndexingService.OnAddNewRssItemEvent): each new feed item is indexed.
+				feed.AddItemEvent += delegate(MyOE.UI.Controls.IItem item, Repository source) { IndexingService.Instance.IndexSingleItem(item); };
+				feed.UpdateFromServer(Repository.UpdateType.Full, new ProgressLine());
+			}
 
-			Assert.Equal(new[] { msg.ID }, Shown("zeppelin"));
+			Assert.Equal(new[] { "hi", "zeppelin" }, Shown("zeppelin").Select(i => ((IPreviewItem)i).Subject).OrderBy(s => s));
+			IPreviewItem previewed = (IPreviewItem)Shown("about").Cast<RepositoryItem>().Single().GetFullItem();
+			Assert.Contains("about zeppelin", previewed.GetMessageText(false));
 			Assert.Empty(Shown("submarine"));
 		}
 
-		/// <summary>The IDs the main window draws for a search (MainWindow.SelectFolderItem).</summary>
-		static string[] Shown(string expression)
+		/// <summary>The items the main window draws for a search (MainWindow.SelectFolderItem).</summary>
+		static MyOE.UI.Controls.Item[] Shown(string expression)
 		{
 			Repository found = IndexingService.Instance.SearchItem(expression).CreateRepository();
 			found.CurrentListCtrl = new MyOE.UI.Controls.ListCtrl();
 			found.AddView(found.CurrentListCtrl);
-			return found.GetFlatList().Where(i => ((MyOE.UI.Controls.Item)i).Visible).Select(i => i.ID).ToArray();
+			return found.GetFlatList().Cast<MyOE.UI.Controls.Item>().Where(i => i.Visible).ToArray();
 		}
 
 		[Fact]

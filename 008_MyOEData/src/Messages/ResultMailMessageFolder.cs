@@ -2,12 +2,13 @@ using System.Collections.Generic;
 using Lucene.Net.Analysis.Fr;
 using Lucene.Net.QueryParsers;
 using Lucene.Net.Search;
+using MyOE.Data.RSS;
 using MyOE.UI.Controls;
 
 namespace MyOE.Data.Messages
 {
 	/// <summary>
-	/// The messages the full-text index finds for an expression.
+	/// The messages and feed items the full-text index finds for an expression.
 	/// </summary>
 	public class ResultMailMessageFolder : MailMessageRepository
 	{
@@ -25,16 +26,18 @@ namespace MyOE.Data.Messages
 			if (_expression.Length > 0)
 			{
 				Searcher searcher = IndexingService.Instance.CreateSearcher();
+				RSSRepository feeds = new RSSRepository();
 				try
 				{
 					Hits hits = searcher.Search(QueryParser.Parse(_expression, "content", new FrenchAnalyzer()));
 					for (int i = 0; i < hits.Length(); i++)
 					{
-						IItem msg = CreateItemFromField("id", hits.Doc(i).Get("id"));
+						string id = hits.Doc(i).Get("id");
+						IItem msg = id.StartsWith("rss") ? feeds.CreateItemFromField("id", id.Substring(3)) : CreateItemFromField("id", id);
 						if (msg != null)
 						{
 							list.Add(msg);
-							_found.Add(msg.ID);
+							_found.Add(id);
 						}
 					}
 				}
@@ -44,7 +47,7 @@ namespace MyOE.Data.Messages
 				}
 			}
 			Items = new ItemList();
-			SortList(PurifyItems(list, typeof(MessageItem)));
+			SortList(PurifyItems(list, typeof(IPreviewItem)));
 			Invalidate();
 		}
 

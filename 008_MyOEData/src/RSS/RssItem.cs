@@ -250,7 +250,10 @@ namespace MyOE.Data.RSS
 
         public override int DrawItem(MyOE.UI.Controls.ListCtrl ctrl, System.Drawing.Graphics g, int posx, int indent, int posy, Column column, System.Drawing.Rectangle ClipBox)
         {
-            Rectangle cellbounds = new Rectangle(posx, posy, column.getWidth(ctrl), Height);
+            // Among the columns of messages (a search result) the item is drawn once, across them all, with the last.
+            if (column != ctrl.Columns[ctrl.Columns.Count - 1])
+                return 1;
+            Rectangle cellbounds = new Rectangle(0, posy, posx + column.getWidth(ctrl), Height);
             #region Category Display
 
             if (Category!=null && Category.ColorVisible)
