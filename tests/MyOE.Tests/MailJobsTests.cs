@@ -139,7 +139,7 @@ namespace MyOE.Tests
 			MessageItem reply = (MessageItem)original.Replies[0];
 			Assert.Equal("RE: hello", reply.Subject);
 			Assert.Equal("ann@example.org", reply.To[0].Mail);
-			Assert.Contains("first line", Stored(reply.ID).Content);
+			Assert.Contains(" : <br>&gt; first line<br></div>", Stored(reply.ID).GetMessageText(true));
 			Assert.Equal(reply.ID, Stored(original.ID).Replies[0].ID);
 		}
 

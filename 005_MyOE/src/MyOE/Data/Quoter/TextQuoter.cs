@@ -40,8 +40,8 @@ namespace MyOE.Data.Quoter
         }
 
         /// <summary>
-        /// Set: the text to quote. Get: that text one quote level deeper, HTML-encoded, with a
-        /// &lt;br/&gt; at each line end.
+        /// Set: the text to quote, without its leading and trailing line ends. Get: that text one
+        /// quote level deeper, HTML-encoded, with CRLF line ends.
         /// </summary>
         public string QuotedText
         {
@@ -50,12 +50,12 @@ namespace MyOE.Data.Quoter
                 StringBuilder sb = new StringBuilder();
                 foreach (QuotedLine block in blocks)
                     sb.Append(new string('>', block.depth + 1) + " " + block.text);
-                return WebUtility.HtmlEncode(sb.ToString()).Replace("\r\n", "<br/>\r\n");
+                return WebUtility.HtmlEncode(sb.ToString());
             }
             set
             {
                 blocks.Clear();
-                foreach (string line in value.Replace("\r\n", "\n").Split('\n'))
+                foreach (string line in value.Trim('\r', '\n').Replace("\r\n", "\n").Split('\n'))
                 {
                     Match m = Regex.Match(line, @"^(?:([ \t]*>)+[ \t]?)?");
                     int depth = m.Groups[1].Captures.Count;
