@@ -1803,7 +1803,7 @@ namespace MyOE.Data.Messages
 				content2.Append(" wrote (" + HeaderDate.ToString() + ") : \r\n");
 				content2.Append(tq.QuotedText);
 				content2.Append("</div>");
-				content2.Append("<div id='signature'/>");
+				content2.Append("<div id='newsignature'/>");
 				
 
 				mw.Content = content2.ToString();
