@@ -13,7 +13,7 @@ namespace MyOE.Tests
     /// Plays a scripted line dialogue with one client on 127.0.0.1 (ephemeral port): an entry
     /// "> x" is a line the client must send, any other entry is sent with CRLF. A server entry
     /// right after another goes out a moment later, so the client reads them apart. An entry "> ."
-    /// takes every line up to a lone "." (an SMTP DATA body) into Data.
+    /// takes the text as sent, up to and with a lone "." line (an SMTP DATA body), into Data.
     /// </summary>
     sealed class LoopbackServer
     {
@@ -43,7 +43,7 @@ namespace MyOE.Tests
                 foreach (string entry in _script)
                 {
                     if (entry == "> .")
-                        for (string l; (l = reader.ReadLine()) != "."; ) Data.AppendLine(l);
+                        for (int c; !Data.ToString().EndsWith("\r\n.\r\n") && (c = reader.Read()) >= 0; ) Data.Append((char)c);
                     else if (entry.StartsWith("> "))
                         _received.Add(reader.ReadLine());
                     else

@@ -68,7 +68,7 @@ namespace MyOE.Tests
         }
 
         [Fact]
-        public void SmtpPostsEnvelopeAndDotStuffedBody()
+        public void SmtpPostsEnvelopeAndDotStuffedCrlfBody()
         {
             var srv = new LoopbackServer("220 smtp ready",
                 "> EHLO " + Dns.GetHostName(), "250-smtp.example\r\n250-AUTH LOGIN PLAIN\r\n250 8BITMIME",
@@ -77,15 +77,16 @@ namespace MyOE.Tests
                 "> RCPT TO:<ann@example.org>", "250 ok",
                 "> RCPT TO:<joe@example.org>", "251 forwarded",
                 "> DATA", "354 go on",
-                "> Subject: dots", "> ", "> ..leading dot", "> body", "> .", "250 queued",
+                "> .", "250 queued",
                 "> QUIT", "221 bye");
             var smtp = new SMTPConnection();
             smtp.FromServerParameter(new Server { Port = srv.Port });
             smtp.Connect();
             smtp.PostMessage("bob@example.org", new[] { "ann@example.org", "joe@example.org" },
-                "Subject: dots\r\n\r\n.leading dot\r\nbody\r\n", null, true);
+                "Subject: dots\n\n.leading dot\nbody\n", null, true);
             smtp.Disconnect();
             srv.Verify();
+            Assert.Equal("Subject: dots\r\n\r\n..leading dot\r\nbody\r\n.\r\n", srv.Data.ToString());
         }
 
         [Fact]

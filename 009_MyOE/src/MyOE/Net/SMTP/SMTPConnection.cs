@@ -64,6 +64,7 @@ namespace MyOE.Net.SMTP
         return;
       }
       Reply("DATA", "354");
+      fullMessage = fullMessage.Replace("\r\n", "\n").Replace("\n", "\r\n");
       string data = (fullMessage.StartsWith(".") ? "." : "") + fullMessage.Replace("\r\n.", "\r\n..");
       SendCommand(data + (data.EndsWith("\r\n") ? "." : "\r\n."), notification);
       Reply(null, "250");
