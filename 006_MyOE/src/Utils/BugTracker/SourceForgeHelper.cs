@@ -26,7 +26,7 @@ namespace MyOE.Utils.BugTracker
 				mw.To = new MailAddress[] { new MailAddress("maintainer@project.example") };
                 mw.Subject = summary;
                 mw.Content = description;
-                connection.PostMessage("reporter@project.example", new string[] { "reporter@project.example" }, mw.FullMessage, null, true);
+                connection.PostMessage("reporter@project.example", new string[] { mw.To[0].Mail }, mw.FullMessage, null, true);
             }
         }
 
