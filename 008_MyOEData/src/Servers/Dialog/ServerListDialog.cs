@@ -128,7 +128,9 @@ namespace MyOE.Data.Servers.Dialog
 			if (behaviour.Enabled)
 			{
 				_current.ServerBehaviour = (ServerBehaviour)behaviour.SelectedIndex;
-				_current.CheckServerEveryNthSeconds = (int)interval.Value;
+				int every;
+				int.TryParse(interval.Text, out every);
+				_current.CheckServerEveryNthSeconds = every;
 			}
 			if (remotePath.Enabled)
 			{
