@@ -17,7 +17,7 @@ namespace MyOE.Data.Messages.Categories.Dialog
 		public CategoryEdit(Repository repository)
 		{
 			_repository = repository;
-			DialogLayout.Setup(this, "Categories", 300, 300);
+			DialogLayout.Setup(this, "Categories", 420, 300);
 			Controls.Add(list);
 			Controls.Add(name);
 			FlowLayoutPanel foot = DialogLayout.Foot(this);
