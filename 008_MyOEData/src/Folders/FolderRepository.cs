@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Data;
+using System.Linq;
 using MyOE.UI.Controls;
 using MyOE.Data.Contacts;
 using MyOE.Data.Messages;
@@ -29,9 +30,8 @@ namespace MyOE.Data.Folders
 			List<FolderItem> folders = new List<FolderItem>();
 			foreach (FolderItem f in list)
 				folders.Add(f);
-			folders.Sort(delegate(FolderItem x, FolderItem y) { return x.Order.CompareTo(y.Order); });
 			Items = new ItemList();
-			foreach (FolderItem f in folders)
+			foreach (FolderItem f in folders.OrderBy(x => x.Order))
 			{
 				Item parent = f.ParentID == "-1" ? null : list.Find(delegate(IItem i) { return i.ID == f.ParentID; }) as Item;
 				(parent ?? this).AddChild(f);
