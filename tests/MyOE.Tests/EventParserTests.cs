@@ -18,6 +18,15 @@ namespace MyOE.Tests
         }
 
         [Fact]
+        public void NumberAfterAtIsTheStartHour()
+        {
+            EventInfo info = EventParser.GetEventInfo("lunch with Bob tomorrow at 12");
+            Assert.Equal(DateTime.Today.AddDays(1).AddHours(12), info.StartDate);
+            Assert.False(info.WholeDay);
+            Assert.Equal("lunch with Bob", info.Description);
+        }
+
+        [Fact]
         public void WeekdayWithoutTimeIsAWholeDayInTheCurrentWeek()
         {
             EventInfo info = EventParser.GetEventInfo("meeting friday");

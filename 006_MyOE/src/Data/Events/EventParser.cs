@@ -126,9 +126,10 @@ namespace MyOE.Data.Events
             }
         }
 
-        public Token(string str)
+        public Token(string str, Token previous)
         {
             _str = str;
+            Previous = previous;
 
             try
             {
@@ -423,12 +424,11 @@ namespace MyOE.Data.Events
             _tokens = new Token[items.Length];
             for (int i = 0; i < items.Length; i++)
             {
-                Token t = new Token(items[i]);
+                Token t = new Token(items[i], i > 0 ? _tokens[i - 1] : null);
                 _tokens[i] = t;
                 if (i > 0)
                 {
                     _tokens[i - 1].Next = t;
-                    t.Previous = _tokens[i -1];
                 }
             }
         }
