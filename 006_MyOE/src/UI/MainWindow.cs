@@ -146,6 +146,7 @@ namespace MyOE.UI
             ContextMenuStrip edit = new ContextMenuStrip();
             edit.Items.Add("Open...", null, OnOpenEvent);
             edit.Items.Add("Delete", null, OnDelete);
+            edit.Items.Add("Print...", null, delegate { CalendarAdapter.PrintCalendar(_calendar, false); });
             edit.Items.Add("Print preview...", null, delegate { CalendarAdapter.PrintCalendar(_calendar, true); });
             _schedule.CreateContextMenu = _month.CreateContextMenu = create;
             _schedule.EditContextMenu = _month.EditContextMenu = edit;
@@ -221,7 +222,8 @@ namespace MyOE.UI
         {
             return new ToolStripItem[] { Command("Open", delegate { GuiInterface.FireViewMessage(_items.Selection.Clone()); }, Keys.None),
                 Command("Reply", OnReply, Keys.Control | Keys.R), Command("Reply all", OnReplyAll, Keys.Control | Keys.Shift | Keys.R),
-                Command("Forward", OnForward, Keys.Control | Keys.F), Command("Print...", delegate { if (SelectedMessage != null) MessageAdapter.PrintMessage(SelectedMessage, true, true); }, Keys.None),
+                Command("Forward", OnForward, Keys.Control | Keys.F), Command("Print...", delegate { if (SelectedMessage != null) MessageAdapter.PrintMessage(SelectedMessage, false, true); }, Keys.None),
+                Command("Print preview...", delegate { if (SelectedMessage != null) MessageAdapter.PrintMessage(SelectedMessage, true, true); }, Keys.None),
                 Command("Save attachments...", delegate { if (SelectedMessage != null) MessageAdapter.SaveAllAttachment(SelectedMessage); }, Keys.None),
                 Command("Create filter...", delegate { MessageAdapter.CreateNewFilterGui(SelectedMessages, null); }, Keys.None),
                 Command("Delete", OnDelete, Keys.None) };
