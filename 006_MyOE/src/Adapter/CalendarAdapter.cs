@@ -109,12 +109,18 @@ namespace MyOE.Adapter
             /// <summary>
             /// Keeps a 50 unit margin on each side, then reserves 50 units for the title. For
             /// example, a 850x1100 page gives a 750x1000 area, and the calendar gets 750x950
-            /// starting 100 units down. The transform moves the origin, so ctl.Draw receives bounds
-            /// whose X and Y are not zero even though drawing is already offset; the view is
-            /// expected to cope with that.
+            /// starting 100 units down. The transform moves the origin, so ctl.Draw receives the
+            /// area from (0, 0), as the views draw from their own origin.
             /// </summary>
             private void Document_PrintPage(object sender, PrintPageEventArgs e)
             {
+                // Mono's printer graphics places text in points whatever the page unit, so there the
+                // page is drawn in points scaled to hundredths of an inch, where text and shapes meet.
+                if (Type.GetType("Mono.Runtime") != null && !((PrintDocument)sender).PrintController.IsPreview)
+                {
+                    e.Graphics.PageUnit = GraphicsUnit.Point;
+                    e.Graphics.ScaleTransform(0.72f, 0.72f);
+                }
                 Rectangle bounds = e.PageBounds;
                 bounds.Inflate(-50, -50);
 
@@ -123,7 +129,7 @@ namespace MyOE.Adapter
                 bounds.Y += 50;
                 bounds.Height -= 50;
                 e.Graphics.TranslateTransform(bounds.X, bounds.Y);
-                ctl.Draw(e.Graphics, bounds);
+                ctl.Draw(e.Graphics, new Rectangle(0, 0, bounds.Width, bounds.Height));
                 // Exactly one page is printed, however many days the view covers.
                 e.HasMorePages = false;
             }

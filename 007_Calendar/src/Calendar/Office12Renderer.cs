@@ -54,13 +54,18 @@ namespace Calendar
 		}
 
 		/// <summary>
-		/// depth layers of faint black, each one pixel further down and right.
+		/// depth layers of faint black, each one pixel further down and right. Only their parts beside
+		/// the appointment are drawn, as its body covers the rest: on a printed page (PostScript, no
+		/// transparency) the faint layers become an image, which then keeps clear of the title.
 		/// </summary>
 		public override void DrawShadow(Graphics g, Rectangle rect, Appointment apt, bool selected, int depth)
 		{
 			using (Brush b = new SolidBrush(Color.FromArgb(selected ? 24 : 12, Color.Black)))
 				for (int i = 1; i <= depth; i++)
-					g.FillRectangle(b, rect.X + i, rect.Y + i, rect.Width, rect.Height);
+				{
+					g.FillRectangle(b, rect.Right, rect.Y + i, i, rect.Height);
+					g.FillRectangle(b, rect.X + i, rect.Bottom, rect.Width - i, i);
+				}
 		}
 
 		public override void DrawAppointment(Graphics g, Rectangle rect, Appointment apt, bool selected, int gripWidth)
