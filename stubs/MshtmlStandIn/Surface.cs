@@ -53,9 +53,17 @@ namespace MshtmlStandIn
             int done = 0;
             pd.PrintPage += delegate(object s, PrintPageEventArgs e)
             {
+                RectangleF area = e.MarginBounds;
+                // Mono's printer graphics places text in points whatever the page unit, so there the
+                // page is laid out in points.
+                if (!pd.PrintController.IsPreview)
+                {
+                    e.Graphics.PageUnit = GraphicsUnit.Point;
+                    area = new RectangleF(area.X * 0.72f, area.Y * 0.72f, area.Width * 0.72f, area.Height * 0.72f);
+                }
                 int chars, lines;
-                e.Graphics.MeasureString(text.Substring(done), Font, e.MarginBounds.Size, StringFormat.GenericDefault, out chars, out lines);
-                e.Graphics.DrawString(text.Substring(done, chars), Font, Brushes.Black, e.MarginBounds, StringFormat.GenericDefault);
+                e.Graphics.MeasureString(text.Substring(done), Font, area.Size, StringFormat.GenericDefault, out chars, out lines);
+                e.Graphics.DrawString(text.Substring(done, chars), Font, Brushes.Black, area, StringFormat.GenericDefault);
                 done += chars;
                 e.HasMorePages = chars > 0 && done < text.Length;
             };
