@@ -8,6 +8,7 @@ using System.Windows.Forms;
 using MyOE.Data;
 using MyOE.Data.Archiving;
 using MyOE.Data.Folders;
+using MyOE.Data.Folders.Dialog;
 using MyOE.Data.Identities;
 using MyOE.Data.Messages;
 using MyOE.Data.Messages.Dialog;
@@ -166,9 +167,15 @@ namespace MyOE.Tests
 			msg.IsSpam = false;
 			inbox.Add(msg);
 			FolderItem folder = GlobalRepositories.Folders.GetInbox();
+			using (FolderPropertyDlg dlg = new FolderPropertyDlg())
+			{
+				dlg.CurrentFolder = folder;
+				dlg.Show();
+				dlg.tabArchiving.Controls.OfType<ComboBox>().First().SelectedIndex = (int)ArchivingAction.Archive;
+				dlg.tabArchiving.Controls.OfType<NumericUpDown>().First().Value = 30;
+				((Button)dlg.AcceptButton).PerformClick();
+			}
 			IArchivable ar = folder.Archivable;
-			ar.ActionForReadItems = ArchivingAction.Archive;
-			ar.AllowedAgeForReadItems = 30;
 			string home = Environment.GetEnvironmentVariable("HOME");
 			Environment.SetEnvironmentVariable("HOME", Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString()));
 			try

@@ -72,7 +72,7 @@ namespace MyOE.UI
                 new ToolStripSeparator(), Command("Import OPML...", OnImportOpml, Keys.None), Command("Import message (.eml)...", OnImportMessage, Keys.None),
                 Command("Archive now", delegate { ArchiveHelper.PerformArchiving(GlobalRepositories.Folders.GetFlatList()); }, Keys.None),
                 new ToolStripSeparator(), Command("Exit", OnFileExit, Keys.None));
-            Menu("Edit", Command("Delete", OnDelete, Keys.None), Command("Folder properties...", OnFolderProperties, Keys.None),
+            Menu("Edit", Command("Delete", OnDelete, Keys.None), Command("Folder properties...", delegate { ShowFolderProperties(false); }, Keys.None),
                 Command("Unsubscribe feed", OnUnsubscribe, Keys.None));
             ToolStripMenuItem view = Menu("View", Command("Messages", delegate { SelectFolderItem(SelectedFolder); }, Keys.None),
                 Command("Calendar: days", delegate { ShowCalendar(_schedule); }, Keys.None), Command("Calendar: month", delegate { ShowCalendar(_month); }, Keys.None),
@@ -164,7 +164,7 @@ namespace MyOE.UI
 
             ProgressManager.Init();
             // The list shown takes the messages (and feed items) a sync stored into it (or a filter moved into it); the calendar shown, a source's events.
-            Global.EventHost.EndSynchronizationEvent += delegate { BeginInvoke((MethodInvoker)delegate { if (_repository != null) _repository.CreateListFromDB(); LoadCalendar(); }); return true; };
+            Global.EventHost.EndSynchronizationEvent += delegate { ReloadList(); return true; };
             SelectFolderItem(GlobalRepositories.Folders.GetInbox() as FolderItem);
         }
 
@@ -192,6 +192,14 @@ namespace MyOE.UI
             base.OnKeyDown(e);
             if (_panel != null)
                 _panel.ProcessShortCut(this, e);
+        }
+
+        /// <summary>
+        /// Reloads the list shown and the calendar shown from the database, on the window's thread.
+        /// </summary>
+        public void ReloadList()
+        {
+            BeginInvoke((MethodInvoker)delegate { if (_repository != null) _repository.CreateListFromDB(); LoadCalendar(); });
         }
 
         /// <summary>
@@ -432,12 +440,17 @@ namespace MyOE.UI
             f.Commit();
         }
 
-        void OnFolderProperties(object sender, EventArgs e)
+        /// <summary>
+        /// Edit > Folder properties for the selected folder; archiving: opened on its Archiving page.
+        /// </summary>
+        public void ShowFolderProperties(bool archiving)
         {
             if (SelectedFolder == null)
                 return;
             MyOE.Data.Folders.Dialog.FolderPropertyDlg dlg = new MyOE.Data.Folders.Dialog.FolderPropertyDlg();
             dlg.CurrentFolder = SelectedFolder;
+            if (archiving)
+                dlg.SetCurrentPage(dlg.tabArchiving);
             dlg.ShowDialog(this);
         }
 

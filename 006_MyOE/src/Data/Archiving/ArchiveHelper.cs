@@ -1,4 +1,5 @@
 using System;
+using MyOE.UI;
 using MyOE.UI.Controls;
 using MyOE.UI.Progress;
 using System.Windows.Forms;
@@ -79,6 +80,7 @@ namespace MyOE.Data.Archiving
             }
 			np.StatusText = "Updating folder list...";
             GlobalRepositories.Folders.UpdateDisplayName();
+            MainWindow.Instance.ReloadList();
 			np.TaskTerminated();
 			np.Remove();
 
@@ -110,6 +112,11 @@ namespace MyOE.Data.Archiving
             if (url == "archivenow")
             {
                 PerformArchiving(GlobalRepositories.Folders.GetFlatList());
+                return;
+            }
+            if (url == "configurenow")
+            {
+                MainWindow.Instance.ShowFolderProperties(true);
                 return;
             }
             if (url == "noautoarchiving")
