@@ -58,6 +58,17 @@ namespace MyOE.Data
 			f.AcceptButton = Button(p, "OK", delegate { save(); f.DialogResult = DialogResult.OK; f.Close(); });
 		}
 
+		/// <summary>
+		/// The number shown, as typed or chosen: Mono's NumericUpDown drops the first edit after the
+		/// program sets its value, so its text, not its Value, holds what the user typed.
+		/// </summary>
+		public static int Number(NumericUpDown n)
+		{
+			int value;
+			int.TryParse(n.Text, out value);
+			return value;
+		}
+
 		public static void Setup(Form f, string title, int width, int height)
 		{
 			f.Text = title;

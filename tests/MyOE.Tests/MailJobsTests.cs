@@ -172,7 +172,7 @@ namespace MyOE.Tests
 				dlg.CurrentFolder = folder;
 				dlg.Show();
 				dlg.tabArchiving.Controls.OfType<ComboBox>().First().SelectedIndex = (int)ArchivingAction.Archive;
-				dlg.tabArchiving.Controls.OfType<NumericUpDown>().First().Value = 30;
+				dlg.tabArchiving.Controls.OfType<NumericUpDown>().First().Text = "30"; // as typed
 				((Button)dlg.AcceptButton).PerformClick();
 			}
 			IArchivable ar = folder.Archivable;

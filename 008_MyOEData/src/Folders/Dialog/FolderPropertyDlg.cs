@@ -105,15 +105,15 @@ namespace MyOE.Data.Folders.Dialog
 			if (_rss != null)
 			{
 				_folder.Data = url.Text;
-				_rss.MaximumMessageCount = (int)maxCount.Value;
+				_rss.MaximumMessageCount = DialogLayout.Number(maxCount);
 				_rss.EnclosureDownload = (EnclosureDownloadType)enclosure.SelectedIndex;
 			}
 			if (_archivable != null)
 			{
 				_archivable.ActionForReadItems = (ArchivingAction)readAction.SelectedIndex;
-				_archivable.AllowedAgeForReadItems = (int)readAge.Value;
+				_archivable.AllowedAgeForReadItems = DialogLayout.Number(readAge);
 				_archivable.ActionForUnreadItems = (ArchivingAction)unreadAction.SelectedIndex;
-				_archivable.AllowedAgeForUnreadItems = (int)unreadAge.Value;
+				_archivable.AllowedAgeForUnreadItems = DialogLayout.Number(unreadAge);
 			}
 			_folder.Commit();
 			_folder.Invalidate();

@@ -120,7 +120,7 @@ namespace MyOE.Data.Servers.Dialog
 		{
 			_current.Caption = caption.Text;
 			_current.ServerDNS = host.Text;
-			_current.Port = (int)port.Value;
+			_current.Port = DialogLayout.Number(port);
 			_current.Ssl = ssl.Checked;
 			_current.UserName = login.Text;
 			_current.Password = password.Text;
@@ -128,9 +128,7 @@ namespace MyOE.Data.Servers.Dialog
 			if (behaviour.Enabled)
 			{
 				_current.ServerBehaviour = (ServerBehaviour)behaviour.SelectedIndex;
-				int every;
-				int.TryParse(interval.Text, out every);
-				_current.CheckServerEveryNthSeconds = every;
+				_current.CheckServerEveryNthSeconds = DialogLayout.Number(interval);
 			}
 			if (remotePath.Enabled)
 			{
