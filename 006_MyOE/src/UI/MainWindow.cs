@@ -166,7 +166,9 @@ namespace MyOE.UI
             ProgressManager.Init();
             // The list shown takes the messages (and feed items) a sync stored into it (or a filter moved into it); the calendar shown, a source's events.
             Global.EventHost.EndSynchronizationEvent += delegate { ReloadList(); return true; };
-            SelectFolderItem(GlobalRepositories.Folders.GetInbox() as FolderItem);
+            // The Inbox is shown, and selected in the tree, so Edit > Folder properties and the archiving reminder's link find it.
+            _folders.Selection.Add(GlobalRepositories.Folders.GetInbox());
+            SelectFolderItem(SelectedFolder);
         }
 
         protected override void OnShown(EventArgs e)
