@@ -35,8 +35,8 @@ namespace quavitra
 
             IntPtr ptrUnk = Marshal.GetIUnknownForObject(dataObject);
             Guid g = new Guid(guidForIDataObject);
-            // This adds a COM reference to the IDataObject interface, and OleDragLeave releases
-            // it.
+            // This adds a COM reference to the IDataObject interface, which OleDrop or OleDragLeave
+            // releases.
             Marshal.QueryInterface(ptrUnk, ref g, out dataObjectPtr);
             Marshal.Release(ptrUnk);
 
@@ -63,8 +63,10 @@ namespace quavitra
             IntPtr ptrUnk = Marshal.GetIUnknownForObject(dataObject);
             Guid g = new Guid(guidForIDataObject);
 
+            Marshal.Release(dataObjectPtr);
             Marshal.QueryInterface(ptrUnk, ref g, out dataObjectPtr);
             Marshal.Release(dataObjectPtr);
+            Marshal.Release(ptrUnk);
             // Clearing the state here means a later OleDragLeave finds null and releases nothing.
             dataObject = null;
             dataObjectPtr = IntPtr.Zero;
