@@ -108,7 +108,11 @@ namespace ContactFilter
 
 		public override string Title
 		{
-			get { return "Message " + Util.GetMatchFieldDescription(MatchField) + " " + Contact.Firstname + " " + Contact.Name; }
+			get {
+				if (Contact == null)
+					return "Invalid contact!";
+				return "Message " + Util.GetMatchFieldDescription(MatchField) + " " + Contact.Firstname + " " + Contact.Name;
+			}
 		}
 
 #region IPaneGUIProvider Members
