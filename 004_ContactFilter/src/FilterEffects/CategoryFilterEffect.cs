@@ -51,7 +51,7 @@ namespace FilterEffects
 			if (item is ICategoryItem)
 			{
 				// True only when the item is this action's target category.
-				if (TargetCategory.ID == item.ID)
+				if (TargetCategory != null && TargetCategory.ID == item.ID)
 				{
 					return true;
 				}
@@ -66,7 +66,9 @@ namespace FilterEffects
 
 		public override bool Apply(IMessageItem msg)
 		{
-			// Returns false when the category is already the target, so no change is reported.
+			// Returns false when no category is stored or the message already has it, so no change is reported.
+			if (TargetCategory == null)
+				return false;
 			if (msg.Category.ID == TargetCategory.ID)
 				return false;
 
