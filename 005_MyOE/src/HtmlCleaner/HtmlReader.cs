@@ -17,7 +17,7 @@ namespace HtmlCleaner {
             bool ret = base.Read();
 
             // strip namespace such as <rdf:tag></rdf:tag>
-            if (ret && NodeType == XmlNodeType.Element && Name.IndexOf(':') > 0) {
+            while (ret && NodeType == XmlNodeType.Element && Name.IndexOf(':') > 0) {
                 // Skip consumes the whole prefixed element with its children, so the caller next
                 // sees whatever follows it.
                 base.Skip();
