@@ -14,7 +14,11 @@ namespace MyOE.Utils {
         private string _full = "";
 
         public MailAddress Clone() {
-            return new MailAddress(Name, Mail);
+            MailAddress copy = new MailAddress();
+            copy._name = _name;
+            copy._mail = _mail;
+            copy._full = _full;
+            return copy;
         }
 
         public static string ArrayToString(MailAddress[] address) {
