@@ -91,7 +91,7 @@ namespace MyOE.Utils.Message
             }
             set
             {
-                contenttype = "";
+                contenttype = value;
             }
         }
         MessageImportance _importance = MessageImportance.Normal;
