@@ -91,5 +91,19 @@ namespace MyOE.Tests
             Assert.Equal(new object[] { "ann@example.org", "bob@example.org" }, ((ArrayList)read.GetObject("sharedwithpeople")).ToArray());
             Assert.Equal("", read["ordering"]);
         }
+
+        [Fact]
+        public void PlainTextPartKeepsAccentsWhenReadBack()
+        {
+            MessageWriter writer = new MessageWriter();
+            writer.From = new MailAddress("ann@example.org");
+            writer.To = new MailAddress[] { new MailAddress("bob@example.org") };
+            writer.Subject = "menu";
+            MimeEntry alternative = MimeEntry.MultipartAlternative();
+            alternative.MimeEntries.Add(MimeEntry.TextPart("Café crème"));
+            writer.Attachments = new List<MimeEntry> { alternative };
+
+            Assert.Equal("Café crème", new MessageParser(writer.FullMessage).GetMessageText(false).TrimEnd());
+        }
     }
 }

@@ -356,8 +356,15 @@ namespace MyOE.Utils.Message
             {
                 WebClient wc = new WebClient();
                 Stream st = wc.OpenRead(url);
-                byte[] data = new byte[st.Length]; 
-                st.Read(data, 0, (int)st.Length);
+                MemoryStream ms = new MemoryStream();
+                byte[] buf = new byte[8192];
+                int n;
+                while ((n = st.Read(buf, 0, buf.Length)) > 0)
+                {
+                    ms.Write(buf, 0, n);
+                }
+                st.Close();
+                byte[] data = ms.ToArray();
                 me.Attachment = data;
                 me.ContentType = GetContentType(url);
                 me.FullFilename = url;
@@ -574,7 +581,14 @@ namespace MyOE.Utils.Message
         public static MimeEntry TextPart(string p)
         {
             MimeEntry me = MimeEntry.FromString("", p);
-            me.ContentType = "text/plain;\r\n\tcharset=\"us-ascii\"";
+            if (me.ContentEncoding != null)
+            {
+                me.ContentType = "text/plain;\r\n\tcharset=\"" + me.ContentEncoding.HeaderName + "\"";
+            }
+            else
+            {
+                me.ContentType = "text/plain;\r\n\tcharset=\"us-ascii\"";
+            }
             me.ContentDisposition = "";
             return me;
         }
