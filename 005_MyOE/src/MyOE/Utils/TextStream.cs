@@ -150,8 +150,8 @@ namespace MyOE.Utils
 
 		public override int Peek()
 		{
-			if(_pos+1 < _str.Length)
-				return _str[_pos+1];
+			if(_pos < MaximumPosition)
+				return _str[_pos];
 			else
 				return -1;
 		}
@@ -163,15 +163,18 @@ namespace MyOE.Utils
 
 		public override int Read()
 		{	
+			if(_pos >= MaximumPosition)
+				return -1;
 			return _str[_pos++];
 		}
 
 		public override int ReadBlock(char[] buffer, int index, int count)
 		{
-			if(index+count > MaximumPosition)
-				count = MaximumPosition - index;
-			for(int i=index;i<index+count;i++)
-				buffer[i-index] = _str[i];
+			if(_pos+count > MaximumPosition)
+				count = MaximumPosition - _pos;
+			for(int i=0;i<count;i++)
+				buffer[index+i] = _str[_pos+i];
+			_pos += count;
 			return count;
 		}
 
