@@ -189,7 +189,7 @@ namespace MyOE.Adapter
                     
                     // A whole-day end is pushed one day forward, which makes the end exclusive;
                     // for example, an end of the 5th becomes the 6th. If only a start was parsed,
-                    // EndDate stays DateTime.MinValue; AddDays(1) on MinValue is still valid.
+                    // EventInfo.EndDate gives the start for a whole day, or one hour after it.
                     evt.EndDate = evinfo.EndDate.AddDays(evinfo.WholeDay ? 1 : 0);
                     evt.WholeDayEvent = evinfo.WholeDay;
                     
