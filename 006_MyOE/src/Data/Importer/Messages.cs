@@ -192,11 +192,17 @@ namespace MyOE.Data.Importer
             }else if (currentPart.StartsWith("CONTENT-TYPE: TEXT")) {
                 //if there is a content-type !html, make it work with both purelib and libpst
                 string finalPart = "Content-Type: text/plain;";
-                // Everything after the first "=" becomes the charset value, which is upper-case
-                // because currentPart was upper-cased.
+                // The value after the first "=", up to any ";" and without quotes, becomes the charset
+                // value, which is upper-case because currentPart was upper-cased.
                 int startindex = currentPart.IndexOf("=", 1, currentPart.Length - 1) + 1;
                 if(startindex != 0)
-                    finalPart += " charset=\"" + currentPart.Substring(startindex, currentPart.Length-startindex) + "\"";
+                {
+                    string charsetValue = currentPart.Substring(startindex, currentPart.Length-startindex);
+                    int endindex = charsetValue.IndexOf(';');
+                    if (endindex >= 0)
+                        charsetValue = charsetValue.Substring(0, endindex);
+                    finalPart += " charset=\"" + charsetValue.Trim().Trim('"') + "\"";
+                }
                 headerParts[contentTypeIndex] = finalPart;
 
                 bool firstEndboundaryfound = false;
