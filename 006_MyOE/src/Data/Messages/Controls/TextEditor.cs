@@ -45,6 +45,7 @@ namespace MyOE.Data.Messages.Controls
 		{
 			if( disposing )
 			{
+				Application.Idle -= new EventHandler(Application_Idle);
 				if(components != null)
 					components.Dispose();
 			}
