@@ -16,7 +16,7 @@ namespace MyOE
 {
     /// <summary>
     /// Single shared instance. The writer field is shared by the full rebuild, single-item indexing
-    /// and synchronization, and each of them replaces it.
+    /// and synchronization, and each of them holds it through a shared use count.
     /// </summary>
     public class IndexingService
     {
@@ -25,6 +25,9 @@ namespace MyOE
 
 
         private IndexWriter writer;
+        private readonly object writerLock = new object();
+        private int writerUsers;
+        private int syncUsers;
 
         /// <summary>
         /// Gets the index folder path for defauls settings
@@ -67,9 +70,11 @@ namespace MyOE
         public void IndexEverything()
         {
             IProgressNotification notification = MyOE.UI.Progress.ProgressManager.CreateNewTask("(Re)Indexing everything",true);
+            bool acquired = false;
             try
             {
-                writer = CreateIndexWriter(true);
+                AcquireWriter(true);
+                acquired = true;
                 MyOE.Data.EnumerateItemsHandler callback = new MyOE.Data.EnumerateItemsHandler(this.IndexItem);
                 MyOE.Data.Messages.MessageRepository mr = new MessageRepository();
 
@@ -93,8 +98,8 @@ namespace MyOE
             {
                 notification.TaskTerminated();
                 notification.Remove();
-                if (writer != null)
-                    writer.Close();
+                if (acquired)
+                    ReleaseWriter();
             }
         }
 
@@ -102,15 +107,15 @@ namespace MyOE
         {
             using (System.Data.IDbConnection conn = MyOE.Data.DatabaseHelper.CreateDBConnection())
             {
+                // Opens the index in append mode, so existing documents are kept.
+                AcquireWriter(false);
                 try
                 {
-                    // Opens the index in append mode, so existing documents are kept.
-                    writer = CreateIndexWriter(false);
                     return IndexItem(conn, item, null);
                 }
                 finally
                 {
-                    writer.Close();
+                    ReleaseWriter();
                 }
             }
         }
@@ -339,10 +344,14 @@ namespace MyOE
 
         private static bool EventHost_EndSynchronizationEvent(int nMailMessage, int nPostMessage, int nSpamMessage)
         {
-            // Closing the writer makes the items added during synchronization visible to new
-            // searchers.
-            Instance.writer.Close();
-            Instance.writer = null;
+            // Releasing the writer closes it once no other user holds it, which makes the items
+            // added during synchronization visible to new searchers. A begin that opened no writer
+            // has nothing to release.
+            if (Instance.syncUsers > 0)
+            {
+                Instance.syncUsers--;
+                Instance.ReleaseWriter();
+            }
             return true;
         }
         #endregion
@@ -351,6 +360,35 @@ namespace MyOE
         #region Helpers
 
         private static IndexingService _instance = new IndexingService();
+
+        private void AcquireWriter(bool create)
+        {
+            lock (writerLock)
+            {
+                if (create)
+                    while (writerUsers > 0)
+                        System.Threading.Monitor.Wait(writerLock);
+                if (writer == null)
+                    writer = CreateIndexWriter(create);
+                writerUsers++;
+            }
+        }
+
+        private void ReleaseWriter()
+        {
+            lock (writerLock)
+            {
+                if (writerUsers > 0 && --writerUsers == 0)
+                {
+                    try { writer.Close(); }
+                    finally
+                    {
+                        writer = null;
+                        System.Threading.Monitor.PulseAll(writerLock);
+                    }
+                }
+            }
+        }
 
         /// <summary>
         /// Creates a new instance of INdexWriter
@@ -374,8 +412,8 @@ namespace MyOE
         /// </summary>
         private static void EventHost_BeginSynchronizationEvent()
         {
-            Instance.writer = CreateIndexWriter(false);
-            
+            Instance.AcquireWriter(false);
+            Instance.syncUsers++;
         }
 
 

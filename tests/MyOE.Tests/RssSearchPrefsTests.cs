@@ -179,5 +179,30 @@ namespace MyOE.Tests
 			using (ConfigurationDialog dlg = new ConfigurationDialog())
 				Assert.True(((CheckBox)box.GetValue(dlg)).Checked);
 		}
+
+		[Fact]
+		public void MessageIndexedDuringASynchronizationKeepsTheSynchronizationIndexing()
+		{
+			DatabaseTests.NewDatabase();
+			MailMessageFolder inbox = (MailMessageFolder)GlobalRepositories.Folders.GetInbox().CreateRepository();
+			MessageItem opened = inbox.CreateFromString("From: a@b.org\r\nTo: c@d.org\r\nSubject: opened\r\n\r\nthe airship lands\r\n");
+			MessageItem received = inbox.CreateFromString("From: a@b.org\r\nTo: c@d.org\r\nSubject: received\r\n\r\nthe airship leaves\r\n");
+			foreach (MessageItem m in new[] { opened, received })
+			{
+				m.IsSpam = false;
+				m.Category = GlobalRepositories.Categories.DefaultCategory;
+				inbox.Add(m);
+			}
+
+			IndexingService.CreateIndexWriter(true).Close();
+			// As ProgressManager does: a sync begins, a full message is downloaded and indexed (MessageAdapter), a new message arrives, the sync ends.
+			Type service = typeof(IndexingService);
+			service.GetMethod("EventHost_BeginSynchronizationEvent", BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, null);
+			Assert.True(IndexingService.Instance.IndexSingleItem(opened));
+			service.GetMethod("OnAddNewMessageEvent", BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, new object[] { received });
+			service.GetMethod("EventHost_EndSynchronizationEvent", BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, new object[] { 1, 0, 0 });
+
+			Assert.Equal(new[] { "opened", "received" }, Shown("airship").Select(i => ((IPreviewItem)i).Subject).OrderBy(s => s));
+		}
 	}
 }
