@@ -294,11 +294,12 @@ public class Global
         InitRegistry();
         ProgramArgument = args;
         bool createdNew;
+        Mutex m;
         try
         {
             // The named mutex enforces a single instance. Only the first process gets createdNew
             // true and goes on; later launches forward their work over the socket and exit.
-            Mutex m = new Mutex(true, "MyOE.NET.mutex", out createdNew);
+            m = new Mutex(true, "MyOE.NET.mutex", out createdNew);
             // Mono's named mutex is not seen by other processes: a listening event server tells.
             if (createdNew && Type.GetType("Mono.Runtime") != null)
                 try { new TcpClient("127.0.0.1", 60000).Close(); createdNew = false; } catch { }
@@ -342,6 +343,7 @@ public class Global
 
         Application.ApplicationExit += OnDebugCleaningApplicationExit;
         Application.Run(new MyOE.UI.MainWindow());
+        GC.KeepAlive(m);
     }
 
     static void OnDebugCleaningApplicationExit(object sender, EventArgs e)
