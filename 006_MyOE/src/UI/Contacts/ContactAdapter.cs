@@ -116,10 +116,11 @@ namespace MyOE.UI.Contacts
                 if (ogContact.ContactImage == null && contact.ContactImage != null)
                     ogContact.ContactImage = contact.ContactImage;
                 ogContact.Commit();
-                // Merged contacts are deleted from the database and their owner, but not from
-                // GlobalRepositories.Contacts, unlike DeleteContacts.
+                // Merged contacts are deleted from the database, their owner and
+                // GlobalRepositories.Contacts, like DeleteContacts.
                 contact.Owner.DeleteItemFromDB(contact);
                 contact.Owner.RemoveItem(contact);
+                GlobalRepositories.Contacts.RemoveItem(contact);
             }
         }
 
