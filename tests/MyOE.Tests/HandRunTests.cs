@@ -38,5 +38,21 @@ namespace MyOE.Tests
 			editor.Message = msg;
 			Assert.Contains(editor.InfoText.Items.Cast<InfoTipText>(), t => t.Text.Contains("download it now"));
 		}
+
+		[Fact]
+		public void PreviewShowsTheSameMessageAgainAfterNoneWasSelected()
+		{
+			DatabaseTests.NewDatabase();
+			MailMessageInboxFolder inbox = new MailMessageInboxFolder("0");
+			MessageItem msg = inbox.CreateFromString("From: Ann <ann@example.org>\r\nSubject: hello\r\n\r\nhi\r\n");
+			// As the main window's list does: the message, then no selection, then the same message again.
+			using (MessagePreviewControl preview = new MessagePreviewControl())
+			{
+				preview.Message = msg;
+				preview.Message = null;
+				preview.Message = msg;
+				Assert.True(preview.Visible);
+			}
+		}
 	}
 }

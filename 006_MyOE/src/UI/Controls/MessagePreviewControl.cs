@@ -253,8 +253,8 @@ namespace MyOE.UI.Controls
                     {
                         if (value == null)
                         {
-                            // A null message only hides the control; the previous content stays
-                            // loaded.
+                            // A null message hides the control and clears the editor's message.
+                            this.textEditor1.Message = null;
                             this.Visible = false;
                             return;
                         }
