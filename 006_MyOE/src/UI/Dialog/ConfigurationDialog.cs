@@ -921,6 +921,7 @@ namespace MyOE.UI.Dialog
         {
             if (this.chkSyncUseDefault.Checked)
             {
+                this.txtSyncValue.Text = this.txtSyncMailValue.Text;
                 this.txtSyncValue.Enabled = false;
             }
             else
@@ -943,7 +944,7 @@ namespace MyOE.UI.Dialog
                 {
                     int value = int.Parse(txtSyncValue.Text);
                     item.CheckServerEveryNthSeconds = value;
-                    item.UpdateDB();
+                    item.Commit();
                 }
                 catch 
                 {}
