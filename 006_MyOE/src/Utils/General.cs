@@ -192,10 +192,10 @@ namespace MyOE.Utils
 			System.Reflection.PropertyInfo[] pis = obj.GetType().GetProperties();
 			foreach( System.Reflection.PropertyInfo pi in pis ) {
 				if( pi.GetIndexParameters().Length == 0 && pi.CanRead && pi.CanWrite ) {
-					// A property whose first value was null is not yet stored, so the next
-					// object's value is written to every collected object.
-					if( this._data[pi.Name] != null ) {
-						if( !this[pi.Name].Equals(pi.GetValue(obj, null)) ) {
+					// A property already stored, even with a null value, is only compared
+					// against the next object's value.
+					if( this._data.ContainsKey(pi.Name) ) {
+						if( !object.Equals(this[pi.Name], pi.GetValue(obj, null)) ) {
 							this._hasMultipleValue[pi.Name] = true;
 						}
 						continue;
