@@ -72,5 +72,21 @@ namespace MyOE.Tests
             Assert.Equal(new[] { a, a, a, null, b, null },
                 Hits(view, new Point(550, 30), new Point(650, 30), new Point(50, 130), new Point(150, 130), new Point(650, 60), new Point(550, 60)));
         }
+
+        [Fact]
+        public void MonthBarCoversTheDayItEndsOnAndStacksThatDaysItem()
+        {
+            MonthCalendarControl view = new MonthCalendarControl();
+            view.Size = new Size(700, 400);
+            DateTime monday = new DateTime(2024, 3, 4);
+            view.StartDate = monday;
+            view.EndDate = monday.AddDays(27);
+            IAppointment a = Add(view, monday.AddDays(2).AddHours(10), monday.AddDays(4).AddHours(9));
+            IAppointment b = Add(view, monday.AddDays(4).AddHours(10), monday.AddDays(4).AddHours(11));
+
+            // Wednesday 10:00 to Friday 09:00 covers the Friday cell too; Friday's own item goes below it.
+            Assert.Equal(new[] { a, a, b, null },
+                Hits(view, new Point(250, 30), new Point(450, 30), new Point(450, 60), new Point(550, 30)));
+        }
     }
 }

@@ -100,8 +100,9 @@ namespace Calendar
 	}
 
 	/// <summary>
-	/// A month bar fills whole day cells, from its start date up to its end date and at least one,
-	/// so two items on one day overlap whatever their hours.
+	/// A month bar fills whole day cells, from its start date through the day its end falls in (an
+	/// end at midnight closes the day before) and at least one, so two items on one day overlap
+	/// whatever their hours.
 	/// </summary>
 	public class MonthAppointment : Appointment
 	{
@@ -113,7 +114,8 @@ namespace Calendar
 
 		static DateTime CellsEnd(Appointment a)
 		{
-			return a.EndDate.Date > a.StartDate.Date ? a.EndDate.Date : a.StartDate.Date.AddDays(1);
+			DateTime end = a.EndDate.AddTicks(-1).Date.AddDays(1);
+			return end > a.StartDate.Date ? end : a.StartDate.Date.AddDays(1);
 		}
 
 		public override bool Overlap(Appointment a)

@@ -64,6 +64,7 @@ namespace Calendar
 	        // Column width and row height derive from the current size, so the layout must be
 	        // redone.
 	        Invalidate();
+	        base.OnResize(e);
 	    }
 
 	    protected override void OnPaint(PaintEventArgs pe)
@@ -596,11 +597,11 @@ namespace Calendar
                         var x = item.StartDate.Date;
                         // Whole days from the first shown Monday times the column width. Example:
                         // StartDate Monday, item from Wednesday 10:00 to Friday 09:00 gives x1 = 2
-                        // columns and width = 2 columns.
+                        // columns and width = 3 columns.
                         int x1 = (int)((x - StartDate.Date).TotalDays * ColumnWidth);
 
-                        int width = (int)((item.EndDate.Date - item.StartDate.Date).TotalDays * ColumnWidth);
-                        // A bar that starts and ends on the same date still gets one full column.
+                        int width = (int)(((item.EndDate.AddTicks(-1).Date - item.StartDate.Date).TotalDays + 1) * ColumnWidth);
+                        // An item that ends at the midnight it starts on still gets one full column.
                         if (width == 0) width = ColumnWidth;
 
                         int position = 0;
@@ -655,7 +656,7 @@ namespace Calendar
                                 x1 = 0;
                                 line++;
                                 item.Rects.Add(new Rectangle(x1, HeaderHeight + HeaderHeightOffset
-								    + (position * EventHeight) + (line * RowHeight), width - x1, EventHeight));
+								    + (position * EventHeight) + (line * RowHeight), Math.Min(width, maxW) - x1, EventHeight));
 
                                 width -= maxW - x1;
                             } while (width > 0);
@@ -819,14 +820,14 @@ namespace Calendar
                     break;
                 }
             }
-            Selection.Clear();
+            _selection.Clear();
             Invalidate();
         }
 
         public void Clear()
         {
             Items.Clear();
-            Selection.Clear();
+            _selection.Clear();
             Invalidate();
         }
 
