@@ -89,7 +89,7 @@ namespace CalendarControl
 
 		public DateTime? HitTest(int x, int y)
 		{
-			// Only the top two rows of the whole control return null.
+			// The title and weekday-letter rows of each month block return null.
 			if(y <= LineHeight * 2)
 			{
 				return null;
@@ -101,6 +101,10 @@ namespace CalendarControl
 			y -= iMonthIndex * (LineHeight * 8);
 			int iDay = x / DayWidth;
 			int iWeek =(y / LineHeight) - 2;
+			if(iWeek < 0)
+			{
+				return null;
+			}
 			DateTime dt = GetStartingDayOfWeek(this.CurrentBeginDate.AddMonths(iMonthIndex));
 			return dt.AddDays(iDay + (iWeek * 7));
 		}
@@ -197,11 +201,13 @@ namespace CalendarControl
 							inrange=true;
 						}
 						Font fn=SystemFonts.DefaultFont;
+						Font boldFont=null;
 						// Matches exact values, and grid dates are at midnight, so a highlighted
 						// date with a time part is never bolded.
 						if(_highLightedDate.Contains(d))
 						{
-							fn=new Font(fn,FontStyle.Bold);
+							boldFont=new Font(fn,FontStyle.Bold);
+							fn=boldFont;
 						}
 						Brush b=SystemBrushes.WindowText;
 						if(d.Month<startdate.Month || d.Month>startdate.Month)
@@ -213,6 +219,10 @@ namespace CalendarControl
 							b=SystemBrushes.HighlightText;
 						}
 						g.DrawString(v,fn,b,daterect,fmt);
+						if(boldFont!=null)
+						{
+							boldFont.Dispose();
+						}
 						if(d.Date==DateTime.Today)
 						{
 							Rectangle rect=daterect;
@@ -411,12 +421,12 @@ namespace CalendarControl
 				{
 					// A single-day click on a greyed day outside the shown months scrolls the view
 					// by one month.
-					if(result.Value.Month<CurrentBeginDate.Month && result.Value.Year==CurrentBeginDate.Year)
+					int iMonthOffset=(result.Value.Year-CurrentBeginDate.Year)*12+result.Value.Month-CurrentBeginDate.Month;
+					if(iMonthOffset<0)
 					{
 						CurrentBeginDate=CurrentBeginDate.AddMonths(-1);
 					}
-					else if(result.Value.Month>=CurrentBeginDate.Month+DisplayedMonths || 
-						result.Value.Year>CurrentBeginDate.Year)
+					else if(iMonthOffset>=DisplayedMonths)
 					{
 						CurrentBeginDate=CurrentBeginDate.AddMonths(1);
 					}
