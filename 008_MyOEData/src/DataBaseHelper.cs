@@ -72,7 +72,7 @@ namespace MyOE.Data
 
         /// <summary>
         /// Converts the current row into a hashtable: DBNull becomes null, strings are trimmed,
-        /// ints become strings, and dates and byte arrays are stored as they are.
+        /// ints become strings, and dates, byte arrays and any other value are stored as they are.
         /// </summary>
         public static Hashtable CreateHashFromReader(IDataReader reader) {
             Hashtable result = new Hashtable ();
@@ -101,7 +101,7 @@ namespace MyOE.Data
                     result.Add(key, values[i]);
                 }
                 else 
-                    System.Diagnostics.Debugger.Break();
+                    result.Add(key, values[i]);
                
             }
             // Every hash is tagged as loaded from the database.
@@ -145,13 +145,13 @@ namespace MyOE.Data
         {
             try
             {
-                // Takes one slot here and another in the inner overload, so each call holds two of
+                // Takes one slot here; the unlocked helper takes none, so each call holds one of
                 // the five slots at once.
                 DatabaseHelper.WaitMutex();
                 using (IDbConnection connection = DatabaseHelper.CreateDBConnection())
                 {
                     connection.Open();
-                    int res = DatabaseHelper.ExecuteScalarQuery(connection, query);
+                    int res = DatabaseHelper.ExecuteScalarUnlocked(connection, query);
                     connection.Close();
                     return res;
                 }
@@ -160,6 +160,18 @@ namespace MyOE.Data
             {
                 DatabaseHelper.ReleaseMutex();
             }
+        }
+
+        private static int ExecuteScalarUnlocked(IDbConnection conn, String query)
+        {
+            using (IDbCommand cmd = conn.CreateCommand())
+            {
+                cmd.CommandText = query;
+                object result = cmd.ExecuteScalar();
+                if (result != System.DBNull.Value)
+                    return int.Parse(result.ToString());
+            }
+            return -1;
         }
 
         /// <summary>

@@ -93,5 +93,23 @@ namespace MyOE.Tests
 			DatabaseHelper.ExecuteNonQuery("update message set isspam=1");
 			Assert.Equal(1, new MailMessageSpamFolder("").RemoveAllItemsOlderThan(DateTime.Now.AddDays(2))); // delete *, #MM/dd/yyyy#
 		}
+
+		[Fact]
+		public void ScalarQueryNeedsOnlyOneFreeSlot()
+		{
+			NewDatabase();
+			for (int i = 0; i < 4; i++)
+				DatabaseHelper.WaitMutex();
+			try
+			{
+				System.Threading.Tasks.Task<int> count = System.Threading.Tasks.Task.Run(() => DatabaseHelper.ExecuteScalarQuery("select count(*) from folder"));
+				Assert.True(count.Wait(10000));
+			}
+			finally
+			{
+				for (int i = 0; i < 4; i++)
+					DatabaseHelper.ReleaseMutex();
+			}
+		}
 	}
 }
