@@ -183,5 +183,19 @@ namespace MyOE.Tests
                 Assert.Contains(server.Events.Values, x => x.Elements().First(e => e.Name.LocalName == "title").Value == "Local");
             }
         }
+
+        [Fact]
+        public void UpdateWithOnlyLocalCalendarsEndsItsTask()
+        {
+            EventsSourceRepository sources = new EventsSourceRepository();
+            sources.CreateListFromDB();
+            foreach (EventsSourceItem s in sources.Items)
+                s.IsRemote = false;
+            ProgressLine line = new ProgressLine();
+            bool ended = false;
+            line.AllTaskFinished += delegate { ended = true; };
+            sources.UpdateFromServer(MyOE.Data.Repository.UpdateType.Full, line);
+            Assert.True(ended);
+        }
     }
 }

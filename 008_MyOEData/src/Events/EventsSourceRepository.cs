@@ -236,10 +236,18 @@ namespace MyOE.Data.Events
             {
                 CreateListFromDB();
             }
+            int remoteCount = 0;
+            foreach (EventsSourceItem item in Items)
+            {
+                if (item.IsRemote)
+                {
+                    remoteCount++;
+                }
+            }
             try
             {
-                notification.Maximum = Items.Count;
-                if (Items.Count == 0)
+                notification.Maximum = remoteCount;
+                if (remoteCount == 0)
                 {
                     notification.Maximum = 1;
                     notification.CurrentValue = 1;
@@ -259,8 +267,8 @@ namespace MyOE.Data.Events
             }
             finally
             {
-                // With no calendars no subtask would ever end the task, so it is ended here.
-                if (Items.Count == 0)
+                // With no remote calendars no subtask would ever end the task, so it is ended here.
+                if (remoteCount == 0)
                 {
                     notification.TaskTerminated();
                 }
