@@ -37,10 +37,11 @@ namespace MyOE.Data.Filters {
 				return _action;
 			}
 			set {
-				// The setter updates only the stored parameters and not the cached field, so the
-				// getter keeps returning the old instance.
+				// The setter updates the stored parameters and the cached field, so the
+				// getter returns the new instance.
 				FilterParam["action.classname"] = value.GetType().FullName;
 				FilterParam["action.parameter"] = value.Parameter.ToString();
+				_action = value;
 			}
 		}
 
@@ -65,6 +66,7 @@ namespace MyOE.Data.Filters {
 			set {
 				FilterParam["match.classname"] = value.GetType().FullName;
 				FilterParam["match.parameter"] = value.Parameter.ToString();
+				_match = value;
 			}
 		}
 
