@@ -209,11 +209,10 @@ public static class GlobalRepositories
 	{
 		get
 		{
-            // The null test is made outside the lock and not repeated inside it, so two threads
-            // can both create an instance.
-            if (_contacts == null)
+            // The null test is made inside the lock, so only one instance is created and loaded.
+            lock (System.Reflection.Assembly.GetExecutingAssembly())
             {
-                lock (System.Reflection.Assembly.GetExecutingAssembly())
+                if (_contacts == null)
                 {
                     _contacts = new ContactRepository("");
                     _contacts.CreateListFromDB();
@@ -228,9 +227,9 @@ public static class GlobalRepositories
     {
         get
         {
-            if (_eventsSource == null)
+            lock (System.Reflection.Assembly.GetExecutingAssembly())
             {
-                lock (System.Reflection.Assembly.GetExecutingAssembly())
+                if (_eventsSource == null)
                 {
                     _eventsSource = new EventsSourceRepository();
                     _eventsSource.CreateListFromDB();
@@ -245,13 +244,16 @@ public static class GlobalRepositories
     {
         get
         {
-            // Unlike the other getters, this one takes no lock at all.
-            if (_identities == null)
+            // The instance is created and loaded under the common lock.
+            lock (System.Reflection.Assembly.GetExecutingAssembly())
             {
-                _identities = new IdentityRepository("");
-                _identities.CreateListFromDB();
+                if (_identities == null)
+                {
+                    _identities = new IdentityRepository("");
+                    _identities.CreateListFromDB();
+                }
+                return _identities;
             }
-            return _identities;
         }
     }
     private static CategoryRepository _category = null; 
@@ -259,9 +261,9 @@ public static class GlobalRepositories
     {
         get
         {
-            if (_category == null)
+            lock (System.Reflection.Assembly.GetExecutingAssembly())
             {
-                lock (System.Reflection.Assembly.GetExecutingAssembly())
+                if (_category == null)
                 {
                     _category = new CategoryRepository("");
                     _category.CreateListFromDB();
@@ -285,9 +287,9 @@ public static class GlobalRepositories
     {
         get
         {
-            if (_contactCategory == null)
+            lock (System.Reflection.Assembly.GetExecutingAssembly())
             {
-                lock (System.Reflection.Assembly.GetExecutingAssembly())
+                if (_contactCategory == null)
                 {
                     _contactCategory = new ContactCategoryRepository("");
                     _contactCategory.CreateListFromDB();
@@ -327,9 +329,9 @@ public static class GlobalRepositories
 	{
 		get
 		{
-            if (_folders == null)
+            lock (System.Reflection.Assembly.GetExecutingAssembly())
             {
-                lock (System.Reflection.Assembly.GetExecutingAssembly())
+                if (_folders == null)
                 {
                     _folders = new FolderRepository("");
                     _folders.CreateListFromDB();
