@@ -119,5 +119,17 @@ namespace MyOE.Tests
                 l.ConvertAll(x => x.BeginDate));
             Assert.Equal(new DateTime(2031, 1, 27, 10, 0, 0), l[2].EndDate);
         }
+
+        [Fact]
+        public void ImportedAllDayEventWithOnlyAStartLastsOneDay()
+        {
+            string path = Path.GetTempFileName();
+            File.WriteAllText(path, "BEGIN:VCALENDAR\r\nBEGIN:VEVENT\r\nUID:day-1\r\nSUMMARY:Holiday\r\n" +
+                "DTSTART;VALUE=DATE:20300405\r\nEND:VEVENT\r\nEND:VCALENDAR\r\n");
+            EventItem e = Assert.Single(EventRepository.ImportVCalendar(path));
+            Assert.True(e.WholeDayEvent);
+            Assert.Equal(new DateTime(2030, 4, 5), e.BeginDate);
+            Assert.Equal(new DateTime(2030, 4, 6), e.EndDate);
+        }
     }
 }

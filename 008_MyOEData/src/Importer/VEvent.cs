@@ -48,8 +48,12 @@ namespace MyOE.Data.Importer
 		public DateTime EndDate {
 			get {
 				// With no DTEND the end is derived from DURATION, e.g. DTSTART 20240101T090000
-				// with PT1H30M gives 10:30.
+				// with PT1H30M gives 10:30. With neither, an all-day event lasts one day and any other
+				// ends at its start.
 				if (Properties["DTEND"] == null) {
+					if (Properties["DURATION"] == null) {
+						return Properties["WHOLEDAY"] != null ? BeginDate.AddDays(1) : BeginDate;
+					}
 					return BeginDate + ParseDuration((string)Properties["DURATION"]);
 				} else {
 					return ParseDate((string)Properties["DTEND"]);
