@@ -104,7 +104,7 @@ namespace MyOE.Data.Messages
 
 				 // With no contact the condition is always false, so the folder lists no messages.
 				 if( _contact == null )
-					 return " 0=1";
+					 return " where 0=1";
 			 
 					 StringBuilder sb = new StringBuilder();
 					 sb.Append(" where (");
@@ -123,8 +123,10 @@ namespace MyOE.Data.Messages
 					 }
 					 string tmp = sb.ToString();
 					 // Drops the trailing " OR". Example: one address "a@b" gives " where (
-					 // header_from like "%a@b%")". If no address is appended, this instead cuts
-					 // the "(" and the two spaces before it.
+					 // header_from like "%a@b%")". If no address is appended, the condition is
+					 // always false.
+					 if (!tmp.EndsWith(" OR"))
+						 return " where 0=1";
 					 return tmp.Substring(0, tmp.Length - 3) + ")";
 			 }
 		 }
