@@ -206,5 +206,19 @@ namespace MyOE.Tests
 			}
 			Assert.Contains("Unhandled exception in MyOE: boom", File.ReadAllText(log));
 		}
+
+		[Fact]
+		public void ASecondReplyIsANewMessageAndBothStayLinkedToTheOriginal()
+		{
+			NewIdentity();
+			MessageItem original = Received();
+			Compose(MyOE.Adapter.MessageAdapter.ComposeNewReply(original, false), "AddMessageToOutbox");
+			MessageItem second = (MessageItem)original.GenerateReply(ItemMessageContentType.HTML, ItemMessageType.Reply, null);
+			Assert.Equal(0, second.RepliesCount);
+			Assert.NotEqual(original.MessageID, second.MessageID);
+			Assert.Equal(ItemMessageType.Reply, second.MessageType);
+			Compose(MyOE.Adapter.MessageAdapter.ComposeNewReply(original, false), "AddMessageToOutbox");
+			Assert.Equal(2, Stored(original.ID).Replies.Count);
+		}
 	}
 }

@@ -832,7 +832,8 @@ namespace MyOE.Data.Messages
 				// The parser is held only weakly, so it can be collected at any time. It is
 				// rebuilt from Header and Content when missing, and the full item is loaded first
 				// if the body was dropped.
-				if (_parser == null || !_parser.IsAlive)
+				MessageParser mp = _parser == null ? null : _parser.Target as MessageParser;
+				if (mp == null)
 				{
 					if (Content == null)
 						GetFullItem();
@@ -841,12 +842,13 @@ namespace MyOE.Data.Messages
 					if (enc == null)
 						enc = DefaultEncoding;
 
-					_parser = new WeakReference(new MessageParser(Header, Content, enc, null));
+					mp = new MessageParser(Header, Content, enc, Encoding);
+					_parser = new WeakReference(mp);
 					// Clears the cached "body" property so it is recomputed from the new parser.
 					Properties["body"] = null;
 				}
 
-				return(_parser.Target as MessageParser);
+				return mp;
 			}
 		}
 
@@ -1285,10 +1287,17 @@ namespace MyOE.Data.Messages
 
 					//otherwise, check if we already have a reference, and if the item's highlighted state
 					//has changed
-					else if ((replyarrayindex < _replyArray.Count) && ((HotTrackRectangle) _replyArray[replyarrayindex]).Highlighted)
+					else if (replyarrayindex < _replyArray.Count)
 					{
-						f2 = _underlineFont;
-						b2 = SystemBrushes.HotTrack;
+						HotTrackRectangle hr = (HotTrackRectangle) _replyArray[replyarrayindex];
+						hr.HitRectangle = new Rectangle(lefticonwidth2, h,
+						                                column.getWidth(ctrl) - lefticonwidth2 -10,
+						                                f.Height + 2);
+						if (hr.Highlighted)
+						{
+							f2 = _underlineFont;
+							b2 = SystemBrushes.HotTrack;
+						}
 					}
 
 					int leftdelta = 0;
@@ -1457,6 +1466,7 @@ namespace MyOE.Data.Messages
 				if (_repliesCacheString != s || _repliesCache == null)
 				{
 					_repliesCache = new ItemMessageList();
+					_repliesCacheString = "";
 
 					if (s.Length == 0)
 						return _repliesCache;
@@ -1531,9 +1541,9 @@ namespace MyOE.Data.Messages
 				return;
 			
 			string s = (string) Properties["info_reply"];
-			// Removes the id by plain text replacement, then collapses the doubled comma and trims
-			// a trailing one. For example, "12,34,56" with id "34" becomes "12,,56", then "12,56".
-			s = s.Replace(id.ToString(), "");
+			// Removes the entries equal to the id, then collapses a doubled comma and trims
+			// a trailing one. For example, "12,34,56" with id "34" becomes "12,56".
+			s = string.Join(",", Array.FindAll(s.Split(new char[]{','}), x => x.Trim() != id));
 			s = s.Replace(",,", ",");
 			s = s.TrimEnd(new char[]{','});
 
@@ -1652,13 +1662,12 @@ namespace MyOE.Data.Messages
 		public Encoding Encoding
 		{
 			get {
-				// This reads the backing field rather than MessageParam, so it returns null until
-				// the parameters have been loaded by some other access.
-				if (_messageParam == null || _messageParam["encoding"] == null ||
-				    _messageParam["encoding"] == string.Empty)
+				// This reads MessageParam, which loads the stored parameters on first use.
+				if (MessageParam["encoding"] == null ||
+				    MessageParam["encoding"] == string.Empty)
 					return null;
 
-				Encoding e = Encoding.GetEncoding(_messageParam["encoding"]);
+				Encoding e = Encoding.GetEncoding(MessageParam["encoding"]);
 				return e;	
 			}
 			set {
@@ -1673,8 +1682,9 @@ namespace MyOE.Data.Messages
 				// properties under the new encoding.
 				RecreateMailMessageFromSource(FullMessage);
 
-				// Replaces the parser with one built from the freshly parsed header and body.
-				_parser = new WeakReference(new MessageParser(Header, Content));
+				// Replaces the parser with one built from the freshly parsed header and body, under
+				// the chosen encoding.
+				_parser = new WeakReference(new MessageParser(Header, Content, DefaultEncoding, value));
 			}
 		}
 
@@ -1842,15 +1852,18 @@ namespace MyOE.Data.Messages
 			// Each generated message gets a fresh GUID as its message id.
 			mw.MessageID = Guid.NewGuid().ToString();
 			
-			// The new item starts from a copy of this message's properties. ID "-1" marks it as
-			// not yet stored, and the source re-parse below replaces the header and body fields.
+			// The new item starts from a copy of this message's properties. Clearing the message type
+			// makes the source re-parse below initialise it as a new message (received now, unread,
+			// folder "0", its own message id); ID "-1" marks it as not yet stored.
 			MessageItem newitem =  new MessageItem((Hashtable)Properties.Clone(), _owner);
-			newitem.MessageType = messagetype;
-			newitem.MessageContentType = contenttype;
+			newitem.Properties["messagetype"] = null;
+			newitem.RemoveAllReplies();
 			newitem.OriginalMessage = this;
 			newitem.ID = "-1";
 
 			newitem.RecreateMailMessageFromSource(mw.FullMessage);
+			newitem.MessageType = messagetype;
+			newitem.MessageContentType = contenttype;
 			
 			return newitem;
 		}
