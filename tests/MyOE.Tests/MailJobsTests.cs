@@ -220,5 +220,20 @@ namespace MyOE.Tests
 			Compose(MyOE.Adapter.MessageAdapter.ComposeNewReply(original, false), "AddMessageToOutbox");
 			Assert.Equal(2, Stored(original.ID).Replies.Count);
 		}
+
+		[Fact]
+		public void CategoryMenuOpensWithNothingSelected()
+		{
+			DatabaseTests.NewDatabase();
+			MailMessageInboxFolder inbox = new MailMessageInboxFolder("0");
+			inbox.CurrentListCtrl = new MyOE.UI.Controls.ListCtrl();
+			MyOE.UI.Controls.MenuItemEx menu = inbox.GetCategoryMessageMenu();
+			using (ContextMenuStrip strip = new ContextMenuStrip())
+			{
+				strip.Items.Add(menu);
+				strip.Show(new System.Drawing.Point(0, 0));
+				menu.ShowDropDown();
+			}
+		}
 	}
 }

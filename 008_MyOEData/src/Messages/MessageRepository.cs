@@ -291,7 +291,7 @@ namespace MyOE.Data.Messages
 		void spammenu_Update(object sender, EventArgs e)
 		{
 			MenuItemEx menu = sender as MenuItemEx;
-			MessageItem item = CurrentListCtrl.Selection[0] as MessageItem;
+			MessageItem item = CurrentListCtrl.Selection.Count > 0 ? CurrentListCtrl.Selection[0] as MessageItem : null;
 			if(item!=null)
 			{
 				menu.Checked = item.IsSpam;
