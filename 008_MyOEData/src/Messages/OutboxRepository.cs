@@ -115,7 +115,11 @@ namespace MyOE.Data.Messages
                 }
 
             }
-            catch {}
+            catch (Exception ex)
+            {
+                iswarning = true;
+                notification.ReportError(ex.Message, null);
+            }
             finally
             { 
                 Commit();
