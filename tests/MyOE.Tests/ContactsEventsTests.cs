@@ -131,5 +131,13 @@ namespace MyOE.Tests
             Assert.Equal(new DateTime(2030, 4, 5), e.BeginDate);
             Assert.Equal(new DateTime(2030, 4, 6), e.EndDate);
         }
+
+        [Fact]
+        public void MessagesFromAndToAContactWithoutAddressAreNone()
+        {
+            ContactItem c = NewContact("Nomail");
+            Assert.Equal(0, new MyOE.Data.Messages.FromContactMessageRepository(c.ID).Count);
+            Assert.Equal(0, new MyOE.Data.Messages.ToContactMessageRepository(c.ID).Count);
+        }
     }
 }

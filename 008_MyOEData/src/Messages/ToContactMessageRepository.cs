@@ -116,7 +116,7 @@ namespace MyOE.Data.Messages
       get
       {
         if (_contact == null)
-          return " 0=1";
+          return " where 0=1";
 
         StringBuilder sb_query = new StringBuilder();
 
@@ -141,6 +141,8 @@ namespace MyOE.Data.Messages
         }
 
         string s = sb_query.ToString();
+        if (s == " where (")
+          return " where 0=1";
 
         // remove the trailing OR
         return s.Substring(0, s.Length - 3) + ")";
