@@ -176,9 +176,13 @@ namespace MyOE.Data
 			// now do the reverse test !!
 			// test for remotely deleted and new remote ones
       ItemList clone2 = new ItemList();
-      // Starts from every local event, then drops those whose RemoteID appears in the original
-      // remote list; what remains has no remote counterpart.
-      clone2.AddRange(local_eventlist);
+      // Starts from every local event that has a remote id, then drops those whose RemoteID appears
+      // in the original remote list; what remains has no remote counterpart.
+      foreach (EventItem e in local_eventlist)
+      {
+        if (!String.IsNullOrEmpty(e.RemoteID))
+          clone2.Add(e);
+      }
 
       // delete previous ones in clone2
       foreach (EventItem i in clone)
