@@ -494,13 +494,16 @@ namespace MyOE.Data.RSS{
                     }
                 }
 
+                if( builder.Length == 0)
+                    return base.QueryString;
                 builder.Append(")");
                 return builder.ToString();
             }
         }
 
         public override void UpdateFromServer(Repository.UpdateType updatetype, Utils.IProgressNotification notification){
-            notification.TaskTerminated();
+            if( notification != null)
+                notification.TaskTerminated();
         }
 
         public override Bitmap GetFolderIcon(Folders.FolderItem item) {
