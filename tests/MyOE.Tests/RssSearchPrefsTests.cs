@@ -204,5 +204,27 @@ namespace MyOE.Tests
 
 			Assert.Equal(new[] { "opened", "received" }, Shown("airship").Select(i => ((IPreviewItem)i).Subject).OrderBy(s => s));
 		}
+
+		[Fact]
+		public void DeletingAFeedItemLeavesAFileOfItsEnclosureNameInTheCurrentFolder()
+		{
+			DatabaseTests.NewDatabase();
+			using (FeedServer srv = new FeedServer())
+			{
+				srv.Pages["song.mp3"] = "ID3-song";
+				srv.Pages["feed"] = Rss(RssEntry("one", "<enclosure url=\"" + srv.Url + "song.mp3\" length=\"8\" type=\"audio/mpeg\"/>"));
+				RSSRepository feed = (RSSRepository)((FolderItem)Adapter("AddRssFeed", null, srv.Url + "feed")).CreateRepository();
+				feed.EnclosureDownload = EnclosureDownloadType.InDatabase;
+				feed.UpdateFromServer(Repository.UpdateType.Full, new ProgressLine());
+				RSSItem one = feed.GetFlatList().OfType<RSSItem>().Single();
+				File.WriteAllText(one.EnclosureFileName, "mine");
+				try
+				{
+					Assert.True(feed.DeleteItemFromDB(one));
+					Assert.True(File.Exists(one.EnclosureFileName));
+				}
+				finally { File.Delete(one.EnclosureFileName); }
+			}
+		}
 	}
 }

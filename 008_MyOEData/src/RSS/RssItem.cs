@@ -68,7 +68,7 @@ namespace MyOE.Data.RSS
 
         public override bool OnDelete()
         {
-            if (File.Exists(EnclosureFileName))
+            if (Path.IsPathRooted(EnclosureFileName) && File.Exists(EnclosureFileName))
                 File.Delete(EnclosureFileName);
             GlobalRepositories.Folders.RemoveItemFromFolderCount(this, Read);
             return base.OnDelete();
@@ -329,11 +329,13 @@ namespace MyOE.Data.RSS
                 if (Owner == null || Owner.CurrentListCtrl == null)
                     return 32;
 
-                Graphics g = Owner.CurrentListCtrl.CreateGraphics();
-                SizeF titleSize = g.MeasureString(Title, CurrentFont, ControlWidth - _rssItemImage.Width - 13);
-                SizeF dateSize = g.MeasureString(HeaderDate.ToString(), CurrentFont, ControlWidth - _rssItemImage.Width - 13);
+                using (Graphics g = Owner.CurrentListCtrl.CreateGraphics())
+                {
+                    SizeF titleSize = g.MeasureString(Title, CurrentFont, ControlWidth - _rssItemImage.Width - 13);
+                    SizeF dateSize = g.MeasureString(HeaderDate.ToString(), CurrentFont, ControlWidth - _rssItemImage.Width - 13);
 
-                return (int)(titleSize.Height + dateSize.Height);
+                    return (int)(titleSize.Height + dateSize.Height);
+                }
             }
         }
         #endregion
