@@ -573,6 +573,7 @@ namespace MyOE.Data
                 catch (Exception e)
                 {
                     Trace.WriteLine(e.ToString());
+                    return -1;
                 }
 
 				adapter.Update(dataset);
@@ -663,7 +664,10 @@ namespace MyOE.Data
 		{
 			_endQueueThread = true;
 			if (_queueThread != null)
+			{
 				_queueThread.Join();
+				_queueThread = null;
+			}
 		}
 
 
@@ -930,13 +934,14 @@ namespace MyOE.Data
                                 catch (Exception e)
                                 {
                                     Trace.WriteLine("Exception while commiting data: " + e.ToString());
+                                    throw;
                                 }
 
 							}
 						}
 						catch (Exception e)
 						{
-
+							throw;
 						}
 					}
 				finally
@@ -948,7 +953,7 @@ namespace MyOE.Data
 			}
             catch (Exception)
 			{
-		
+				throw;
 			}
 			finally
 			{
@@ -1068,15 +1073,28 @@ namespace MyOE.Data
 			// the dirty item list might be modified while in the loop...
 			lock(DirtyItemList)
 			{
+				ItemList failedItems = new ItemList();
 				using(IDbConnection connection = DatabaseHelper.CreateDBConnection())
 				{
 					connection.Open();
 					DirtyItemList.ForEach(delegate(IItem i) 
-                            { this.Commit(connection, i as RepositoryItem); });
+                            {
+                                try
+                                {
+                                    this.Commit(connection, i as RepositoryItem);
+                                }
+                                catch (Exception e)
+                                {
+                                    Trace.WriteLine("Exception while commiting data: " + e.ToString());
+                                    failedItems.Add(i);
+                                }
+                            });
 					connection.Close();
 				}
 
 				DirtyItemList.Clear();
+				foreach (IItem failed in failedItems)
+					DirtyItemList.Add(failed);
 			}
 		}
 
