@@ -57,7 +57,9 @@ namespace MyOE.Net.NNTP
     public void ListGroup()
     {
       SendCommand("LIST");
-      string line;
+      string line = ReceiveLine();
+      if (line == null || line.Substring(0, 3) != "215")
+        throw new ConnectionException("Error while listing newsgroups " + line);
       while ((line = ReceiveLine()) != ".")
       {
         string[] gps = line.Split(' ');
@@ -121,8 +123,8 @@ namespace MyOE.Net.NNTP
     {
       SendCommand("HEAD " + Index);
       string l = ReceiveLine();
-      // Only 423 is treated as an error before the lines up to the terminating dot are read.
-      if (l.Substring(0, 3) == "423") throw new ConnectionException(l);
+      // Any reply other than 221 is treated as an error before the lines up to the terminating dot are read.
+      if (l.Substring(0, 3) != "221") throw new ConnectionException(l);
       return ReceiveLines();
     }
 
@@ -130,7 +132,7 @@ namespace MyOE.Net.NNTP
     {
       SendCommand("BODY " + MessageIndex);
       string l = ReceiveLine();
-      if (l.Substring(0, 3) == "423") throw new ConnectionException("This message doesn't exist: " + MessageIndex);
+      if (l.Substring(0, 3) != "222") throw new ConnectionException("This message doesn't exist: " + MessageIndex);
       return ReceiveLines();
     }
 
@@ -168,11 +170,16 @@ namespace MyOE.Net.NNTP
         throw new ConnectionException("Can't connect on server: " + l);
       if (Login != null && Login != "")
       {
-        // The AUTHINFO replies are read but not checked, which keeps the stream in step.
+        // The AUTHINFO replies are read and checked, which keeps the stream in step.
         SendCommand("AUTHINFO USER " + Login);
         l = ReceiveLine();
-        SendCommand("AUTHINFO PASS " + Password);
-        l = ReceiveLine();
+        if (l.Substring(0, 3) == "381")
+        {
+          SendCommand("AUTHINFO PASS " + Password);
+          l = ReceiveLine();
+        }
+        if (l.Substring(0, 3) != "281")
+          throw new ConnectionException("Authentication failed: " + l);
       }
     }
 
