@@ -8,8 +8,8 @@ namespace MyOE.Net.POP
 	public class POPConnection : Connection
 	{      
     /// <summary>
-    /// -1 means STAT has not been asked yet. After the first STAT the count is cached for the life
-    /// of the object.
+    /// -1 means STAT has not been asked yet. After the first STAT the count is cached until the
+    /// next Connect.
     /// </summary>
     private int _messagecount = -1;
 
@@ -37,6 +37,8 @@ namespace MyOE.Net.POP
 
 		public override void Connect()
 		{
+      _messagecount = -1;
+      _messageidcache = null;
       base.Connect();
       SwitchToSecure();
       string l = ReceiveLine();
