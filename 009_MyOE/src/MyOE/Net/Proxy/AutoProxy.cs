@@ -297,7 +297,7 @@ namespace MyOE.Net.Proxy
 					    var s = webresp.GetResponseStream();
 					    try
 					    {
-						    _imageCache[url] = System.Drawing.Image.FromStream(s);
+						    _imageCache[url] = System.Drawing.Image.FromStream(new MemoryStream(ReadFully(s, (int)webresp.ContentLength, null)));
 					    } catch {
 						    // An image that fails to decode is not cached, so it will be fetched
 						    // again on the next call.
