@@ -105,5 +105,21 @@ namespace MyOE.Tests
             pop.Disconnect();
             srv.Verify();
         }
+
+        [Fact]
+        public void GreetingSentWithTheProxyReplyIsKept()
+        {
+            var srv = new LoopbackServer(
+                "> CONNECT pop.example.org:110 HTTP/1.1", "> Proxy-Authorization: BASIC dTpw", "> ",
+                "HTTP/1.0 200 Connection established\r\n\r\n+OK POP3 ready",
+                "> USER bob", "+OK", "> PASS secret", "+OK",
+                "> QUIT", "+OK bye");
+            var pop = new POPConnection { DefaultTimeOut = 5000 };
+            pop.FromServerParameter(new Server { ServerDNS = "pop.example.org", Port = 110,
+                ProxyServer = new Server { ServerType = "http", Port = srv.Port, UserName = "u", Password = "p" } });
+            pop.Connect();
+            pop.Disconnect();
+            srv.Verify();
+        }
     }
 }

@@ -41,7 +41,8 @@ namespace MyOE.Net.Proxy.Http
 			
 			// The CONNECT is sent over the socket that reaches the proxy, which itself may pass
 			// through proxy.ProxyServer.
-			mysocket=con.ProxyfiedSocket;
+			Socket mysocket=con.ProxyfiedSocket;
+			HttpTunnelProxyFactory.mysocket=mysocket;
 			
 			string auth=encodeUIDPWD(proxy.UserName,proxy.Password);
 			
@@ -53,15 +54,25 @@ namespace MyOE.Net.Proxy.Http
 			//Connect the tunnel
             byte[] SendData = ASCIIEncoding.ASCII.GetBytes(sendbuffer);
         	
-			// Only one Receive is made, so the proxy's reply is read from that single 2500-byte
-			// call.
+			// The proxy's reply is read one byte at a time, up to 2500 bytes, until its header
+			// ends.
 			byte[] recvbuf=new byte[2500];
 
 			mysocket.Send(SendData,SendData.Length,SocketFlags.None);
 
 
-			int bytesrecv;
-			bytesrecv=mysocket.Receive(recvbuf,2500,SocketFlags.None);
+			int bytesrecv=0;
+			while(bytesrecv<2500)
+			{
+				int n=mysocket.Receive(recvbuf,bytesrecv,1,SocketFlags.None);
+				if(n==0)
+					break;
+				bytesrecv+=n;
+				if(bytesrecv>=2 && recvbuf[bytesrecv-1]==(byte)'\n'
+					&& (recvbuf[bytesrecv-2]==(byte)'\n'
+					|| (bytesrecv>=3 && recvbuf[bytesrecv-2]==(byte)'\r' && recvbuf[bytesrecv-3]==(byte)'\n')))
+					break;
+			}
 			
 			string resp=ASCIIEncoding.ASCII.GetString(recvbuf,0,bytesrecv);
 			// A reply containing "200" anywhere is treated as success. Otherwise the whole reply
