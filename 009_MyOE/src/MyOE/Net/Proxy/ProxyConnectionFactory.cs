@@ -18,7 +18,7 @@ namespace MyOE.Net.Proxy
 			if(proxy == null) {
 				// Uses the first address DNS returns for the target.
 				IPEndPoint ep = new IPEndPoint(Dns.GetHostEntry(target.ServerDNS).AddressList[0], target.Port);
-				var sock = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
+				var sock = new Socket(ep.AddressFamily, SocketType.Stream, ProtocolType.Tcp);
 				sock.SendTimeout = 90000;
 				sock.ReceiveTimeout = 90000;
 				sock.Connect(ep);
