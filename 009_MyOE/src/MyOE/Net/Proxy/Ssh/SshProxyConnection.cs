@@ -8,10 +8,11 @@ namespace MyOE.Net.Proxy.Ssh
 	public class SshProxyConnection:SimpleProxyConnection
 	{
         /// <summary>
-        /// Static and shared by all sessions. Each new connection forwards local port 40000 +
-        /// count; the third open one gets 40003.
+        /// Static and shared by all sessions. Each new connection forwards the next local port
+        /// from 40001 to 65535, then from 40001 again, so a closed connection's port is not reused at once.
         /// </summary>
         static int _connectionCount=0;
+        static int _portCounter=0;
         private Session _sess = null;
         private int port = -1;
 
@@ -23,7 +24,8 @@ namespace MyOE.Net.Proxy.Ssh
             //connection in that session that is closing
             _connectionCount++;
             _sess = sess;
-            port = 40000 + _connectionCount;
+            _portCounter = _portCounter % 25535 + 1;
+            port = 40000 + _portCounter;
 			// The forward must exist before the local connect below, which reaches the target
 			// through it.
 			sess.setPortForwardingL(port, target.ServerDNS, target.Port);
