@@ -140,5 +140,18 @@ namespace MyOE.Tests
                 Assert.Equal("Last synchronization: 3 mails (1 spams), 0 post", icon.Text);
             }
         }
+
+        [Fact]
+        public void ClosedPopupGivesBackItsPlace()
+        {
+            FieldInfo height = typeof(MyOE.UI.Popup.PopupMessage).GetField("currentheight", BindingFlags.Static | BindingFlags.NonPublic);
+            int before = (int)height.GetValue(null);
+            using (Form parent = new Form())
+            {
+                MyOE.UI.Popup.PopupMessage.ShowPopupMessage(parent, "Lunch on Friday", null, null, System.Drawing.Color.SteelBlue);
+                Application.OpenForms.Cast<Form>().Last(f => f.GetType().FullName == "MyOE.UI.Popup.PopupMessageForm").Close();
+            }
+            Assert.Equal(before, (int)height.GetValue(null));
+        }
     }
 }

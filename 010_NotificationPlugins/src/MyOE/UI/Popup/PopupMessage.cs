@@ -74,15 +74,22 @@ namespace MyOE.UI.Popup
 
         private void form_Closed(object sender, EventArgs e)
         {
-            // Both close and hide subtract the height, so a form that is hidden and then closed is
-            // counted twice; the 3 pixel gap is never subtracted.
-            currentheight -= (sender as Form).Height;
+            // Close and hide share one release, so a form that is hidden and then closed is
+            // counted once, together with its 3 pixel gap.
+            ReleaseHeight(sender as Form);
+        }
+
+        private void ReleaseHeight(Form f)
+        {
+            f.Closed -= new EventHandler(this.form_Closed);
+            f.VisibleChanged -= new EventHandler(this.form_VisibleChanged);
+            currentheight -= (f.Height + 3);
         }
 
         private void form_VisibleChanged(object sender, EventArgs e)
         {
             if ((sender as Form).Visible == false)
-                currentheight -= (sender as Form).Height;
+                ReleaseHeight(sender as Form);
         }
 
         public delegate void ShowPopupMessageInvoker(Form parent, string content, PopupMessageClickEventHandler onclick,
