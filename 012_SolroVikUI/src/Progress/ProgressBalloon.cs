@@ -370,7 +370,7 @@ namespace MyOE.UI.Progress
 
 		public bool ContinueTask()
 		{
-			return false;
+			return true;
 		}
 
 		#endregion
