@@ -15,7 +15,7 @@ namespace QuickHtml
         /// The components that make up this Html string once it is parsed.
         /// This is build by LayoutHTML using the values pulled from the text.
         /// </summary>
-        private List<HtmlComponent> htmlComponents;
+        private List<HtmlComponent> htmlComponents = new List<HtmlComponent>();
 
         /// <summary>
         /// Raw HTML loaded via the HtmlSource property
