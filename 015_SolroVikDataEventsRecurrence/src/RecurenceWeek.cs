@@ -19,26 +19,26 @@ namespace SolroVik.Data.Events.Recurrence {
 			base.ReadData(reader);
 		}
 		/// <summary>
-		/// Walks each day from start to end inclusive. Only a mask holding exactly one day matches;
-		/// a combined mask such as Monday|Friday adds nothing.
+		/// Walks each day from start to end inclusive. A day matches when its bit is set in the mask;
+		/// a combined mask such as Monday|Friday adds each of its days.
 		/// </summary>
 		internal override System.Collections.ArrayList GetOccurrencesInternal(DateTime start, DateTime end) {
 			ArrayList result = new ArrayList();
 			// One date per step, at the time of day of start.
 			for (; start <= end; start = start.AddDays(1)) {
-				if (ReccuringDays == DayOfWeekMask.Monday && start.DayOfWeek == DayOfWeek.Monday) {
+				if ((ReccuringDays & DayOfWeekMask.Monday) != 0 && start.DayOfWeek == DayOfWeek.Monday) {
 					result.Add(start);
-				} else if (ReccuringDays == DayOfWeekMask.Tuesday && start.DayOfWeek == DayOfWeek.Tuesday) {
+				} else if ((ReccuringDays & DayOfWeekMask.Tuesday) != 0 && start.DayOfWeek == DayOfWeek.Tuesday) {
 					result.Add(start);
-				} else if (ReccuringDays == DayOfWeekMask.Wednesday && start.DayOfWeek == DayOfWeek.Wednesday) {
+				} else if ((ReccuringDays & DayOfWeekMask.Wednesday) != 0 && start.DayOfWeek == DayOfWeek.Wednesday) {
 					result.Add(start);
-				} else if (ReccuringDays == DayOfWeekMask.Thursday && start.DayOfWeek == DayOfWeek.Thursday) {
+				} else if ((ReccuringDays & DayOfWeekMask.Thursday) != 0 && start.DayOfWeek == DayOfWeek.Thursday) {
 					result.Add(start);
-				} else if (ReccuringDays == DayOfWeekMask.Friday && start.DayOfWeek == DayOfWeek.Friday) {
+				} else if ((ReccuringDays & DayOfWeekMask.Friday) != 0 && start.DayOfWeek == DayOfWeek.Friday) {
 					result.Add(start);
-				} else if (ReccuringDays == DayOfWeekMask.Saturday && start.DayOfWeek == DayOfWeek.Saturday) {
+				} else if ((ReccuringDays & DayOfWeekMask.Saturday) != 0 && start.DayOfWeek == DayOfWeek.Saturday) {
 					result.Add(start);
-				} else if (ReccuringDays == DayOfWeekMask.Sunday && start.DayOfWeek == DayOfWeek.Sunday) {
+				} else if ((ReccuringDays & DayOfWeekMask.Sunday) != 0 && start.DayOfWeek == DayOfWeek.Sunday) {
 					result.Add(start);
 				}
 			}
