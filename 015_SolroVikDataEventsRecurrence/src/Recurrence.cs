@@ -163,6 +163,7 @@ namespace SolroVik.Data.Events.Recurrence {
 					w.Write((uint)DateTimeToMinute(d.StartDate));
 					w.Write((uint)DateTimeToMinute(d.EndDate));
 					w.Write((uint)DateTimeToMinute(d.OriginalDate));
+					w.Write((ushort)0);
 				}
 			}
 
