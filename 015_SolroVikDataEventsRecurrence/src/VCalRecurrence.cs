@@ -61,6 +61,7 @@ namespace SolroVik.Data.Events.Recurrence
 		}
 		protected void ParseEndDate(string enddate) {
 			EndDate = IsoDateToDateTime(enddate.Trim());
+			Occurrence = -1;
 		}
 		public int Interval {
 			get { return _interval; }
@@ -153,15 +154,17 @@ namespace SolroVik.Data.Events.Recurrence
 			string[] part = str.Split(' ');
 			Interval = int.Parse(part[0]);
 			// The second token is either an occurrence count starting with '#' or an end date; a
-			// rule with only an interval throws here.
+			// rule with only an interval keeps the defaults.
+			if (part.Length < 2)
+				return;
 			if (part[1][0] == '#')
 				ParseOccurrence(part[1]);
 			else
 				ParseEndDate(part[1]);
 		}
 		public override string ToVCalString() {
-			// Occurrence defaults to 0, so a rule parsed with an end date is still written in
-			// count form.
+			// Occurrence defaults to 0; a rule parsed with an end date sets it negative and is
+			// written with the date.
 			if (Occurrence >= 0)
 				return "D" + Interval.ToString() + " #" + Occurrence.ToString();
 			return "D" + Interval.ToString() + " " + DateTimeToIsoDate(EndDate);
@@ -186,7 +189,7 @@ namespace SolroVik.Data.Events.Recurrence
 			DayOfWeek = VCalStringToDayOfWeekMask(part, 1);
 			if (part[part.Length-1][0] == '#')
 				ParseOccurrence(part[part.Length-1]);
-			else
+			else if (part.Length > 1 && VCalStringToDayOfWeekMask(part[part.Length-1]) == 0)
 				ParseEndDate(part[part.Length-1]);
 		}
 		public override string ToVCalString() {
@@ -241,16 +244,15 @@ namespace SolroVik.Data.Events.Recurrence
 			int i = 1;
 			// pettern collection
 			ArrayList pattern = new ArrayList();
-			// A token opens a new pattern only when it has '+' or '-' after its first character,
-			// such as "1+" or "2-".
-			while (part[i].IndexOf('+') > 0 || part[i].IndexOf('-') > 0) {
+			// A token opens a new pattern only when it ends with '+' or '-', such as "1+" or "2-".
+			while (part[i].EndsWith("+") || part[i].EndsWith("-")) {
 				// create one
 				PosPattern p = new PosPattern();
 				pattern.Add(p);
 				bool found = false;
 				// Reads consecutive position tokens; a position above 5 throws when indexing Plus
 				// or Minus.
-				while (char.IsDigit(part[i][0])) {
+				while (char.IsDigit(part[i][0]) && (part[i].EndsWith("+") || part[i].EndsWith("-"))) {
 					int l = int.Parse(part[i].Substring(0, part[i].Length - 1));
 					if (part[i][part[i].Length-1] == '+') {
 						p.Plus[l] = true;
