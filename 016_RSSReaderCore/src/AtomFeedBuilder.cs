@@ -99,9 +99,8 @@ namespace RSSReader.Core
 				}
 			}
 
-			// tagline is the older Atom element; a 2005 feed with a subtitle is left with a null
-			// description.
-			XmlNode descNode = channel.SelectSingleNode("rss:tagline", xnm);
+			// subtitle is the 2005 Atom element; tagline is the older Atom element.
+			XmlNode descNode = channel.SelectSingleNode("rss:subtitle | rss:tagline", xnm);
 			if (descNode != null)
 			{
 				description = descNode.InnerText;
