@@ -80,7 +80,12 @@ namespace RSSReader.Core
 		protected override XmlNode GetChannel(XmlDocument doc, XmlNamespaceManager xnm)
 		{
 			XmlNode channel = doc.DocumentElement.FirstChild;
-			return channel;
+			while (channel != null && !(channel.NodeType == XmlNodeType.Element && channel.LocalName == "channel"
+				&& channel.NamespaceURI == RSS2FeedBuilder.GetFeedNamespaceUri()))
+			{
+				channel = channel.NextSibling;
+			}
+			return channel ?? doc.DocumentElement.FirstChild;
 		}
 
 		/// <summary>
