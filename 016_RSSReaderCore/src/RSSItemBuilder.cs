@@ -39,11 +39,11 @@ namespace RSSReader.Core
 					break;
 
 				case "enclosure":
-					// Throws NullReferenceException if url, type or length is missing, and returns
+					// Stores null if url, type or length is missing, and returns
 					// false even when the element is read.
-					item.Properties["enclosure.url"] = node.Attributes["url"].Value;
-					item.Properties["enclosure.mime"] = node.Attributes["type"].Value;
-					item.Properties["enclosure.length"] = node.Attributes["length"].Value;
+					item.Properties["enclosure.url"] = node.Attributes["url"]?.Value;
+					item.Properties["enclosure.mime"] = node.Attributes["type"]?.Value;
+					item.Properties["enclosure.length"] = node.Attributes["length"]?.Value;
 					break;
 			}
 

@@ -53,5 +53,16 @@ namespace MyOE.Tests
             Assert.Equal("s", item.Description);
             Assert.Equal(new DateTime(2003, 12, 13, 18, 30, 2), item.PublishDate.ToUniversalTime());
         }
+
+        [Fact]
+        public void Rss2FeedWithACommentBeforeItsChannelKeepsAnItemWhoseEnclosureHasNoLength()
+        {
+            Feed feed = Read(@"<rss version=""2.0""><!-- generator: x --><channel><title>Pod</title><link>http://h/</link>
+<item><title>One</title><link>http://h/1</link><enclosure url=""http://h/1.mp3"" type=""audio/mpeg""/></item>
+</channel></rss>");
+            Assert.Equal("Pod", feed.Title);
+            Assert.Equal(1, feed.Items.Count);
+            Assert.Equal("http://h/1.mp3", feed.Items[0].EnclosureUrl);
+        }
     }
 }
