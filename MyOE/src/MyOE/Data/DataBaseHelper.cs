@@ -91,14 +91,8 @@ namespace MyOE.Data
                 else if (values[i] is string ) {
                     result.Add(key, ((string)values[i]).Trim());
                 }
-                else if (values[i] is DateTime ) {
-                    result.Add(key, (DateTime)values[i]);
-                }
                 else if (values[i] is int ) {
                     result.Add(key, ((int)values[i]).ToString());
-                }
-                else if (values[i] is byte[] ) {
-                    result.Add(key, values[i]);
                 }
                 else 
                     result.Add(key, values[i]);
@@ -182,22 +176,12 @@ namespace MyOE.Data
             try
             {
                 DatabaseHelper.WaitMutex();
-                using (IDbCommand cmd = conn.CreateCommand())
-                {
-                    cmd.CommandText = query;
-                    object result = cmd.ExecuteScalar();
-                    if (result != System.DBNull.Value)
-                    {
-                        int res = int.Parse(result.ToString());
-                        return res;
-                    }
-                }
+                return ExecuteScalarUnlocked(conn, query);
             }
             finally
             {
                 DatabaseHelper.ReleaseMutex();
             }
-            return -1;
         }
 
         /// <summary>
