@@ -356,15 +356,9 @@ namespace MyOE.Utils.Message
             {
                 WebClient wc = new WebClient();
                 Stream st = wc.OpenRead(url);
-                MemoryStream ms = new MemoryStream();
-                byte[] buf = new byte[8192];
-                int n;
-                while ((n = st.Read(buf, 0, buf.Length)) > 0)
-                {
-                    ms.Write(buf, 0, n);
-                }
+                // A network stream has no Length: it is read to its end.
+                byte[] data = MyOE.Net.Proxy.AutoProxy.ReadFully(st, -1, null);
                 st.Close();
-                byte[] data = ms.ToArray();
                 me.Attachment = data;
                 me.ContentType = GetContentType(url);
                 me.FullFilename = url;
