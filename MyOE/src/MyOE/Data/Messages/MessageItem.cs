@@ -1679,12 +1679,8 @@ namespace MyOE.Data.Messages
 					MessageParam["encoding"] = value.HeaderName;
 
 				// Re-parses the whole stored source, which refreshes header fields, body and size
-				// properties under the new encoding.
+				// properties, and the parser, under the new encoding.
 				RecreateMailMessageFromSource(FullMessage);
-
-				// Replaces the parser with one built from the freshly parsed header and body, under
-				// the chosen encoding.
-				_parser = new WeakReference(new MessageParser(Header, Content, DefaultEncoding, value));
 			}
 		}
 
