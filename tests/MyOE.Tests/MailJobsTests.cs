@@ -75,7 +75,7 @@ namespace MyOE.Tests
 
 		static LoopbackServer Imap(ServerItem server, params string[] script)
 		{
-			return Peer(server, new[] { "* OK ready", "> A1 CAPABILITY", "* CAPABILITY IMAP4rev1 AUTH=PLAIN", "A1 OK", "> A2 LOGIN bob secret", "A2 OK" }.Concat(script).ToArray());
+			return Peer(server, new[] { "* OK ready", "> A1 CAPABILITY", "* CAPABILITY IMAP4rev1 AUTH=PLAIN", "A1 OK", "> A2 LOGIN \"bob\" \"secret\"", "A2 OK" }.Concat(script).ToArray());
 		}
 
 		[Fact]
@@ -128,6 +128,36 @@ namespace MyOE.Tests
 			Assert.Contains("notes.txt", data);
 			Assert.Contains(Convert.ToBase64String(System.Text.Encoding.ASCII.GetBytes("attached words")), data);
 			Assert.Equal(ItemMessageState.Read, Stored(item.ID).MessageState);
+		}
+
+		[Fact]
+		public void SendWithoutAnIdentityKeepsTheWindowAndAutosaveTracesTheError()
+		{
+			DatabaseTests.NewDatabase();
+			MessageItem item = new MessageItem(new Hashtable(), new POPMailMessageRepository(""));
+			item.ID = "-1";
+			item.To = new MailAddress[] { new MailAddress("ann@example.org") };
+			ComposeMessageDialog dlg = new ComposeMessageDialog(item);
+			dlg.Show();
+			Assert.Throws<TargetInvocationException>(() => Compose(dlg, "AddMessageToOutbox"));
+			Assert.True(dlg.Visible);
+
+			// An edit, then the application goes idle: the autosave's error is in the trace by the time it returns.
+			((quavitra.HtmlControlEditor)typeof(ComposeMessageDialog).GetField("Content", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(dlg)).Dirty = true;
+			StringWriter trace = new StringWriter();
+			System.Diagnostics.TextWriterTraceListener listener = new System.Diagnostics.TextWriterTraceListener(trace);
+			System.Diagnostics.Trace.Listeners.Add(listener);
+			try
+			{
+				typeof(ComposeMessageDialog).GetMethod("OnApplicationIdle", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(dlg, new object[] { null, EventArgs.Empty });
+			}
+			finally
+			{
+				System.Diagnostics.Trace.Listeners.Remove(listener);
+			}
+			Assert.Contains("Exception while saving the draft", trace.ToString());
+			dlg.DialogResult = DialogResult.OK;
+			dlg.Close();
 		}
 
 		[Fact]

@@ -45,18 +45,19 @@ namespace MyOE.Tests
         {
             var srv = new LoopbackServer("* OK IMAP ready",
                 "> A1 CAPABILITY", "* CAPABILITY IMAP4rev1 AUTH=PLAIN\r\nA1 OK done",
-                "> A2 LOGIN bob secret", "* CAPABILITY IMAP4rev1 IDLE\r\nA2 OK logged in",
+                "> A2 LOGIN \"bob\" \"my \\\"secret\\\"\"", "* CAPABILITY IMAP4rev1 IDLE\r\nA2 OK logged in",
                 "> A3 LIST \"\" \"*\"", "* LIST (\\HasNoChildren) \"/\" \"INBOX\"\r\n* LIST (\\Noselect) \"/\" \"Old\"\r\n* LIST () \"/\" \"Envoy&AOk-s\"\r\nA3 OK done",
-                "> A4 SELECT \"Envoy&AOk-s\"", "* 2 EXISTS\r\n* OK [UIDVALIDITY 7]\r\nA4 OK [READ-WRITE] done",
+                "> A4 SELECT \"Envoy&AOk-s\"", "* 2 EXISTS\r\n* 1 RECENT\r\n* OK [UNSEEN 2]\r\n* OK [UIDVALIDITY 7]\r\nA4 OK [READ-WRITE] done",
                 "> A5 UID FETCH 1:* (FLAGS RFC822.SIZE)", "* 1 FETCH (UID 11 FLAGS (\\Seen) RFC822.SIZE 300)\r\n* 2 FETCH (UID 12 FLAGS () RFC822.SIZE 450)\r\nA5 OK done",
                 "> A6 UID FETCH 12 BODY[HEADER]", "* 2 FETCH (UID 12 BODY[HEADER] {15}\r\nSubject: x\r\n\r\n)\r\nA6 OK done",
                 "> A7 LOGOUT", "* BYE");
             var imap = new IMAPConnection();
-            imap.FromServerParameter(new Server { Port = srv.Port });
+            imap.FromServerParameter(new Server { Port = srv.Port, Password = "my \"secret\"" });
             imap.Connect();
             Assert.Equal(new[] { "INBOX", "Envoyés" }, imap.GetFolders());
             imap.SelectedFolder = "Envoyés";
             Assert.Equal(2, imap.SelectedFolderCount);
+            Assert.Equal(1, imap.SelectedFolderRecentCount);
             var infos = imap.RetrieveAllMessageInfo();
             Assert.True(infos[0].Seen);
             Assert.Equal(300, infos[0].Size);

@@ -43,7 +43,7 @@ namespace MyOE.Net.IMAP
             // Adding 7 skips "UNSEEN " to reach the number, which ends at the first ']'.
             int start = l.IndexOf("UNSEEN") + 7;
             int end = l.IndexOf("]");
-            _currentFolderRecentCount = int.Parse( l.Substring(start, end - start));
+            _currentFolderUnseen = int.Parse( l.Substring(start, end - start));
           }
           if (l.Contains("UIDVALIDITY"))
           {
@@ -75,6 +75,7 @@ namespace MyOE.Net.IMAP
 
     int _currentFolderCount = -1;
     int _currentFolderRecentCount = -1;
+    int _currentFolderUnseen = -1;
     int _currentFolderUidValidaty = -1;
     public int SelectedFolderCount
     {
@@ -242,9 +243,9 @@ namespace MyOE.Net.IMAP
 
     void AuthPlain()
     {
-      // Login and password are sent space-separated on the LOGIN line. After any untagged lines
+      // Login and password are sent as quoted strings on the LOGIN line. After any untagged lines
       // (dovecot's * CAPABILITY), the reply line must be the tagged OK.
-      SendCommand("LOGIN " + Login + " " + Password);
+      SendCommand("LOGIN " + Quote(Login) + " " + Quote(Password));
       string l = ReceiveLine();
       while (l.StartsWith("* ")) l = ReceiveLine();
       if (!l.StartsWith(LastTag + "OK"))
@@ -253,6 +254,14 @@ namespace MyOE.Net.IMAP
         throw new ConnectionException("PLAIN authentication failed");
       }
       m_Authenticated = true;
+    }
+
+    /// <summary>
+    /// An IMAP quoted string: a backslash or a double quote is escaped with a backslash.
+    /// </summary>
+    static string Quote(string s)
+    {
+      return "\"" + s.Replace("\\", "\\\\").Replace("\"", "\\\"") + "\"";
     }
 
 

@@ -1780,9 +1780,18 @@ namespace MyOE.Data.Messages.Dialog
 
         private void AddMessageToOutbox()
         {
-            // The window is hidden before the message is generated and queued.
+            // The window is hidden before the message is generated and queued, and shown again if
+            // that fails.
             Hide();
-            AddMessage(ItemMessageState.Pending);
+            try
+            {
+                AddMessage(ItemMessageState.Pending);
+            }
+            catch
+            {
+                Show();
+                throw;
+            }
         }
 
         private void fileSend_Click(object sender, System.EventArgs e)
@@ -1818,6 +1827,7 @@ namespace MyOE.Data.Messages.Dialog
             }
             catch
             {
+                MessageBox.Show("Error while sending!");
             }
 
 
@@ -1949,9 +1959,16 @@ namespace MyOE.Data.Messages.Dialog
                 Content.Dirty = false;
 
                 MethodInvoker dele = delegate() { AddMessageToDraft(); };
-                // The draft is saved on a thread-pool thread. MessageSizeStatus marshals its own
-                // update to the UI thread.
-                dele.BeginInvoke(null, null);
+                // The draft is saved on the UI thread, which reads the fields and the editor and
+                // also sends. A failed save goes to the trace log, and typing goes on.
+                try
+                {
+                    dele();
+                }
+                catch (Exception ex)
+                {
+                    System.Diagnostics.Trace.WriteLine("Exception while saving the draft: " + ex);
+                }
                 _lastActiveIdle = DateTime.Now;
             }
         }
