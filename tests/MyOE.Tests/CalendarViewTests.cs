@@ -74,6 +74,17 @@ namespace MyOE.Tests
         }
 
         [Fact]
+        public void MonthAcrossTheNewYearMarksTheDaysOfItsMiddleMonth()
+        {
+            MonthCalendarControl view = new MonthCalendarControl();
+            view.StartDate = new DateTime(2026, 12, 1);
+            view.EndDate = new DateTime(2026, 12, 31);
+            Assert.True(view.IsInMonth(new DateTime(2026, 12, 15)));
+            Assert.False(view.IsInMonth(new DateTime(2026, 11, 30)));
+            Assert.False(view.IsInMonth(new DateTime(2027, 1, 2)));
+        }
+
+        [Fact]
         public void MonthBarCoversTheDayItEndsOnAndStacksThatDaysItem()
         {
             MonthCalendarControl view = new MonthCalendarControl();

@@ -133,6 +133,35 @@ namespace MyOE.Tests
         }
 
         [Fact]
+        public void EveryOtherWeekRuleSkipsTheWeeksBetween()
+        {
+            SolroVik.Data.Events.Recurrence.RecurenceWeek rule = new SolroVik.Data.Events.Recurrence.RecurenceWeek();
+            rule.Interval = 2;
+            rule.ReccuringDays = SolroVik.Data.Events.Recurrence.DayOfWeekMask.Monday;
+            rule.StartDate = new DateTime(2031, 1, 8, 9, 0, 0);
+            rule.EndDate = rule.StartDate.AddHours(1);
+            rule.PatternStartDate = new DateTime(2031, 1, 8);
+            rule.PatternEndDate = new DateTime(2031, 2, 28);
+
+            Assert.Equal(new[] { new DateTime(2031, 1, 20, 9, 0, 0), new DateTime(2031, 2, 3, 9, 0, 0), new DateTime(2031, 2, 17, 9, 0, 0) },
+                Array.ConvertAll(rule.GetOccurrences(new DateTime(2031, 1, 1), new DateTime(2031, 3, 1)), d => d.Begin));
+        }
+
+        [Fact]
+        public void ImportedVCardWithAFoldedLineBecomesAContact()
+        {
+            string path = Path.GetTempFileName();
+            File.WriteAllText(path, "BEGIN:VCARD\r\nVERSION:2.1\r\nN:Doe;John\r\nEMAIL;INTERNET:john@example.org\r\n" +
+                "NOTE:met at the\r\n  conference\r\nEND:VCARD\r\n");
+            new MyOE.Data.Importer.VCard(path);
+
+            GlobalRepositories.Contacts.CreateListFromDB();
+            ContactItem c = ContactItem.FromMail("john@example.org");
+            Assert.Equal("Doe", c.Name);
+            Assert.Equal("John", c.Firstname);
+        }
+
+        [Fact]
         public void MessagesFromAndToAContactWithoutAddressAreNone()
         {
             ContactItem c = NewContact("Nomail");

@@ -30,7 +30,8 @@ namespace MyOE.Tests
         public void WeekdayWithoutTimeIsAWholeDayInTheCurrentWeek()
         {
             EventInfo info = EventParser.GetEventInfo("meeting friday");
-            DateTime friday = DateTime.Today.AddDays(5 - (int)DateTime.Today.DayOfWeek);
+            // The week runs from Monday to Sunday, so on a Sunday it is the Friday two days before.
+            DateTime friday = DateTime.Today.AddDays(4 - ((int)DateTime.Today.DayOfWeek + 6) % 7);
             Assert.Equal(friday, info.StartDate);
             Assert.True(info.WholeDay);
             Assert.Equal("meeting", info.Description);

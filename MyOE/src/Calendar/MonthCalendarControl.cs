@@ -766,10 +766,9 @@ namespace Calendar
         {
             int sn, en;
 
-            // Only months strictly between the months of StartDate and EndDate count. Example:
-            // Monday 30 January to Sunday 5 March marks only February days.
-            sn = StartDate.Month + 1;
-            en = EndDate.Month - 1;
+            // The month of the range's middle day counts. Example: Monday 30 January to Sunday 5
+            // March marks only February days; Monday 30 November to Sunday 3 January marks December.
+            sn = en = StartDate.AddDays(DaySpan / 2).Month;
 
             if (date.Month >= sn && date.Month <= en)
             {

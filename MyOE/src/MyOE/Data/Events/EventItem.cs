@@ -717,8 +717,8 @@ namespace MyOE.Data.Events
             {
                 return BeginDate;
             }
-            // The flag is set and the database write runs before the new date is assigned; the
-            // setter also sets Updated when the date changes.
+            // Updated is set when the date changes. UpdateDB only marks the item dirty, so the
+            // repository's next commit writes the new date.
             set
             {
                 if (BeginDate != value)

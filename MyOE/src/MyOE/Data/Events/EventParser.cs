@@ -149,11 +149,11 @@ namespace MyOE.Data.Events
                 if (Array.IndexOf(_dayOfWeek, str) >= 0)
                 {
                     // Index modulo 7 plus one maps Monday to 1 and Sunday to 7, for both full and
-                    // short names. DayOfWeek counts Sunday as 0. So on a Wednesday (3), "monday"
-                    // gives -2 days and "sunday" gives +4, both within the current
-                    // Monday-to-Sunday week.
+                    // short names. Today is counted the same way (DayOfWeek's Sunday 0 becomes 7).
+                    // So on a Wednesday (3), "monday" gives -2 days and "sunday" gives +4, and on
+                    // a Sunday "sunday" gives today, all within the current Monday-to-Sunday week.
                     int n = Array.IndexOf(_dayOfWeek, str) % 7 + 1;
-                    this.Date = DateTime.Today.AddDays(n - (int)DateTime.Today.DayOfWeek);
+                    this.Date = DateTime.Today.AddDays(n - ((int)DateTime.Today.DayOfWeek + 6) % 7 - 1);
                     IsDate = true;
                 }
 

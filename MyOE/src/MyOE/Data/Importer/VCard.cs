@@ -12,7 +12,7 @@ namespace MyOE.Data.Importer
 {
 	public class VCard {
 
-		IContactItem item;
+		IContactItem item = new ContactItem(new Hashtable(), GlobalRepositories.Contacts);
 
 		/// <summary>
 		/// Each '\n'-separated line is treated as one content line.
@@ -25,11 +25,12 @@ namespace MyOE.Data.Importer
 		{
 			
 			// FileShare.None makes opening fail while another process holds the file. The reader
-			// uses the system ANSI code page, not UTF-8.
+			// uses the system ANSI code page, not UTF-8. A line end followed by a tab or a space
+			// folds a long line, and is dropped.
 			FileStream fs = new FileStream(file, FileMode.Open, FileAccess.Read, FileShare.None);
 			StreamReader f = new StreamReader(fs, System.Text.Encoding.Default);		  
 			string strdoc = f.ReadToEnd();
-			strdoc = strdoc.Replace("\r\n\t","").Replace("\r\n","\n");
+			strdoc = strdoc.Replace("\r\n\t","").Replace("\r\n ","").Replace("\r\n","\n");
 			fs.Close();
 		
 			FromString(strdoc);
@@ -53,7 +54,7 @@ namespace MyOE.Data.Importer
 
 		/// <summary>
 		/// Empty lines are skipped. Only N, FN and EMAIL fill fields, and any other line calls
-		/// UpdateDB, so the store is written several times per card.
+		/// UpdateDB. The contact is then added to the contacts.
 		/// </summary>
 		public void AddVCard(string[] str) {
 			foreach (string s in str) {
@@ -80,6 +81,7 @@ namespace MyOE.Data.Importer
 					item.UpdateDB();
 				}
 			}
+			GlobalRepositories.Contacts.Add(item);
 		}
 		internal class VCardInformation {
 

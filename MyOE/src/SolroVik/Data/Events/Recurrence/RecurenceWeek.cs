@@ -20,12 +20,17 @@ namespace SolroVik.Data.Events.Recurrence {
 		}
 		/// <summary>
 		/// Walks each day from start to end inclusive. A day matches when its bit is set in the mask;
-		/// a combined mask such as Monday|Friday adds each of its days.
+		/// a combined mask such as Monday|Friday adds each of its days. With an Interval of n, only
+		/// every n-th week from the week (Sunday first) of PatternStartDate counts.
 		/// </summary>
 		internal override System.Collections.ArrayList GetOccurrencesInternal(DateTime start, DateTime end) {
 			ArrayList result = new ArrayList();
+			DateTime firstWeek = PatternStartDate.Date.AddDays(-(int)PatternStartDate.DayOfWeek);
 			// One date per step, at the time of day of start.
 			for (; start <= end; start = start.AddDays(1)) {
+				if (Interval > 1 && (start.Date - firstWeek).Days / 7 % Interval != 0) {
+					continue;
+				}
 				if ((ReccuringDays & DayOfWeekMask.Monday) != 0 && start.DayOfWeek == DayOfWeek.Monday) {
 					result.Add(start);
 				} else if ((ReccuringDays & DayOfWeekMask.Tuesday) != 0 && start.DayOfWeek == DayOfWeek.Tuesday) {
