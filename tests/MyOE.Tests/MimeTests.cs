@@ -93,6 +93,14 @@ namespace MyOE.Tests
         }
 
         [Fact]
+        public void PartWhoseBlankLineLiesOnlyPastItsEndStaysWhole()
+        {
+            string text = "Subject: x\r\nbody\r\n\r\nmore";
+            TextStream part = new TextStream(ref text).Extract(0, 16);
+            Assert.Equal("Subject: x\r\nbody", Assert.Single(part.SplitFirst("\r\n\r\n")).ToString());
+        }
+
+        [Fact]
         public void PlainTextPartKeepsAccentsWhenReadBack()
         {
             MessageWriter writer = new MessageWriter();

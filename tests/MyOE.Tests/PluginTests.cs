@@ -86,6 +86,20 @@ namespace MyOE.Tests
         }
 
         [Fact]
+        public void ContactCategoryFilterMadeWithNoMessagesNamesAContactCategory()
+        {
+            DatabaseTests.NewDatabase();
+            // As the message categories' edit dialog adds one, then removes "None".
+            MyOE.Data.Messages.Categories.CategoryItem work = new MyOE.Data.Messages.Categories.CategoryItem(new System.Collections.Hashtable(), GlobalRepositories.Categories) { Name = "Work" };
+            GlobalRepositories.Categories.Add(work);
+            GlobalRepositories.Categories.DeleteItemFromDB(GlobalRepositories.Categories.DefaultCategory);
+            GlobalRepositories.Categories.CreateListFromDB();
+
+            MatchFilter filter = Assert.Single(new ContactFilter.ContactCategoryFilterGenerator().GenerateMatchFilters(new IMessageItem[0]));
+            Assert.Equal("Message from contact of category : None", filter.Description);
+        }
+
+        [Fact]
         public void MessageMarkedAsSpamBecomesRead()
         {
             DatabaseTests.NewDatabase();

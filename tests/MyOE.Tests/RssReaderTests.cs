@@ -42,7 +42,7 @@ namespace MyOE.Tests
         public void AtomFeedGivesEntries()
         {
             Feed feed = Read(@"<feed xmlns=""http://www.w3.org/2005/Atom""><title>Blog</title><link rel=""alternate"" href=""http://b/""/>
-<entry><title>Post</title><link href=""http://b/p""/><updated>2003-12-13T18:30:02Z</updated><summary>s</summary></entry>
+<entry><title>Post</title><author><name>Ann</name><email>ann@b.org</email></author><link href=""http://b/p""/><updated>2003-12-13T18:30:02Z</updated><summary>s</summary></entry>
 </feed>");
             Assert.Equal("Blog", feed.Title);
             Assert.Equal("http://b/", feed.Link);
@@ -51,6 +51,8 @@ namespace MyOE.Tests
             Assert.Equal("Post", item.Title);
             Assert.Equal("http://b/p", item.Link);
             Assert.Equal("s", item.Description);
+            Assert.Equal("Ann", item.Properties["author"]);
+            Assert.Equal("ann@b.org", item.Properties["authorEmail"]);
             Assert.Equal(new DateTime(2003, 12, 13, 18, 30, 2), item.PublishDate.ToUniversalTime());
         }
 

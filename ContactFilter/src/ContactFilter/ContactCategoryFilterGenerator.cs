@@ -14,9 +14,9 @@ namespace ContactFilter
 			if (items.Length == 0)
 			{
 				ContactCategoryFilter filter = new ContactCategoryFilter();
-				// With no selection, defaults to the first category so the filter starts with a
-				// real ID.
-				filter.CategoryID = GlobalRepositories.Categories[0].ID;
+				// With no selection, defaults to the first contact category so the filter starts
+				// with a real ID.
+				filter.CategoryID = GlobalRepositories.ContactCategories[0].ID;
 				filters.Add(filter);
 				return filters.ToArray();
 			}

@@ -94,7 +94,7 @@ namespace MyOE.Utils
                 al.Add(Extract(i, MaximumPosition - i));
             }
             else
-                if (i == -1)
+                if (i == -1 || i >= MaximumPosition)
                 {
                     return new TextStream[] { this };
                 }

@@ -27,19 +27,18 @@ namespace RSSReader.Core
 					break;
 
 				case "author":
-					// Unprefixed XPath matches only child elements with no namespace, so
-					// namespaced Atom author children are not found here.
-					XmlNode attrNode = node.SelectSingleNode("name");
+					// Children are matched by local name, so Atom's namespaced ones are found.
+					XmlNode attrNode = node.SelectSingleNode("*[local-name()='name']");
 					if (attrNode != null)
 					{
 						item.Properties["author"] = attrNode.InnerText;
 					}
-					attrNode = node.SelectSingleNode("url");
+					attrNode = node.SelectSingleNode("*[local-name()='url']");
 					if (attrNode != null)
 					{
 						item.Properties["authorUrl"] = attrNode.InnerText;
 					}
-					attrNode = node.SelectSingleNode("email");
+					attrNode = node.SelectSingleNode("*[local-name()='email']");
 					if (attrNode != null)
 					{
 						item.Properties["authorEmail"] = attrNode.InnerText;
