@@ -764,13 +764,11 @@ namespace Calendar
 
         public bool IsInMonth(DateTime date)
         {
-            int sn, en;
-
             // The month of the range's middle day counts. Example: Monday 30 January to Sunday 5
             // March marks only February days; Monday 30 November to Sunday 3 January marks December.
-            sn = en = StartDate.AddDays(DaySpan / 2).Month;
+            int month = StartDate.AddDays(DaySpan / 2).Month;
 
-            if (date.Month >= sn && date.Month <= en)
+            if (date.Month == month)
             {
                 return true;
             }

@@ -1958,12 +1958,11 @@ namespace MyOE.Data.Messages.Dialog
             {
                 Content.Dirty = false;
 
-                MethodInvoker dele = delegate() { AddMessageToDraft(); };
                 // The draft is saved on the UI thread, which reads the fields and the editor and
                 // also sends. A failed save goes to the trace log, and typing goes on.
                 try
                 {
-                    dele();
+                    AddMessageToDraft();
                 }
                 catch (Exception ex)
                 {
